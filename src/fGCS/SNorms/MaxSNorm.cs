@@ -1,0 +1,16 @@
+using System;
+
+namespace GCS.fGCS.SNorms
+{
+    [Serializable]
+    public class MaxSNorm : SNorm
+    {
+        /// <summary>
+        /// For example, 0.7 and 0.4 give 0.7.
+        /// </summary>
+        public override double getSNormValue(double a, double b)
+        {
+            return a > b ? a : b;
+        }
+    }
+}

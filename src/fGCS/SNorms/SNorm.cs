@@ -1,0 +1,11 @@
+using System;
+
+namespace GCS.fGCS.SNorms
+{
+    [Serializable]
+
+    public abstract class SNorm
+    {
+        public abstract double getSNormValue(double a, double b);
+    }
+}
