@@ -1,9 +1,4 @@
-using GCS.Configurations;
 using GCS.GCSBase.GeneticAlgorithm.GARuleSelection;
-using GCS.GCSBase.GeneticAlgorithm.GACreation;
-using GCS.GCSBase.GeneticAlgorithm.GACrossover;
-using GCS.GCSBase.GeneticAlgorithm.GAMutation;
-using GCS.GCSBase.GeneticAlgorithm.GeneticOperatorsCollection;
 using GCS.GCSBase;
 using GCS.InputData;
 using GCS.GCS;
@@ -24,12 +19,12 @@ namespace GCS.GCS
     /// <param name="result">the results of the generation</param>
     /// <param name="iterationNo">the number of the current iteration</param>
     /// <param name="iterationsNumber">the total number of iterations</param>
-    public delegate void onIterationEndedEvent(GCSBase.Results result, int iterationNo, int iterationsNumber);
+    public delegate void onIterationEndedEvent(global::GCS.GCSBase.Results result, int iterationNo, int iterationsNumber);
     /// <summary>
     /// triggered when the learning is completed
     /// </summary>
     /// <param name="result">the final ruleset </param>
-    public delegate void onLearningEndedEvent(GCSBase.Results result);
+    public delegate void onLearningEndedEvent(global::GCS.GCSBase.Results result);
     /// <summary>
     /// triggered at the end of evaluating all examples for each step
     /// </summary>

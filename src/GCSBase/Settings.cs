@@ -82,7 +82,7 @@ namespace GCS.GCSBase
 
         public int reversedRouletteRuleCount = 5;
 
-        public MembershipFunction fertilityMembershipFunction = new fGCS.MembershipFunctions.SFunction(0.1, 0.5, 0.9);
+        public fGCS.MembershipFunctions.MembershipFunction fertilityMembershipFunction = new fGCS.MembershipFunctions.SFunction(0.1, 0.5, 0.9);
         public fGCS.TNorms.TNorm tNorm = new fGCS.TNorms.MinimalTNorm();
         public fGCS.SNorms.SNorm sNorm = new fGCS.SNorms.MaxSNorm();
 

@@ -1,4 +1,4 @@
-using IxvivikLanguageGrammarGenerator;
+using static GCS.Generator.RedevLanguageGrammarGenerator;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,6 @@
 using GCS.GCSBase.Helpers;
 using GCS.InputData;
-using IxvivikLanguageGrammarGenerator;
+using static GCS.Generator.RedevLanguageGrammarGenerator;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -175,7 +175,7 @@ namespace GCS.Generator
             /// When no position is given, it is chosen at random.
             /// </summary>
             public IterationRule(GeneratorSymbol left, GeneratorSymbol terminal, GeneratorSymbol nonTerminal)
-                : this(left, terminal, nonTerminal, GCS.GCSBase.Helpers.Utils.randomBool())
+                : this(left, terminal, nonTerminal, global::GCS.GCSBase.Helpers.Utils.randomBool())
             {
             
             }
@@ -431,7 +431,7 @@ namespace GCS.Generator
             // symbol productive when nothing is productive yet.
             if (mParenthesisProds == 0)
             {
-                GCS.General.Logger.Instance.logError(GCS.General.Logger.LANGUAGE_GENERATOR, "Wymagana co najmniej jedna reguła nawiasowa");
+                global::GCS.General.Logger.Instance.logError(global::GCS.General.Logger.LANGUAGE_GENERATOR, "Wymagana co najmniej jedna reguła nawiasowa");
                 return;
             }
 
@@ -838,7 +838,7 @@ namespace GCS.Generator
         private bool mergeTwoSymbols(GeneratorSymbol firstSymbol, GeneratorSymbol secondSymbol)
         {
             GeneratorSymbol toRemove, toReplaceWith;
-            if (GCS.GCSBase.Helpers.Utils.randomBool())
+            if (global::GCS.GCSBase.Helpers.Utils.randomBool())
             {
                 toRemove = firstSymbol;
                 toReplaceWith = secondSymbol;

@@ -1,6 +1,6 @@
 using GCS.GCSBase.Helpers;
 using GCS.InputData;
-using RedevLanguageGrammarGenerator;
+using static GCS.Generator.RedevLanguageGrammarGenerator;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -175,7 +175,7 @@ namespace GCS.Generator
             fillSymbolProducedWords();
             createCFGRules();
             testData.getTestData().AddRange(getWordsForTestSet());
-            testData.MSetType = mMinimal ? GeneratorTestData.SetType.minimal : GeneratorTestData.SetType.small;
+            testData.MSetType = mMinimal ? GeneratorTestData.SetType.POSITIVE_MINIMAL : GeneratorTestData.SetType.POSITIVE;
 
             return testData;
         }

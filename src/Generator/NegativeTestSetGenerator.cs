@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using RedevLanguageGrammarGenerator;
+using static GCS.Generator.RedevLanguageGrammarGenerator;
 using GCS.InputData;
 using GCS.GCSBase.Helpers;
 

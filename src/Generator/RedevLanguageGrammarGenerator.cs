@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GCS.GCSBase.Helpers;
-using GCS.LanguageFamily;
 
 namespace GCS.Generator
 {

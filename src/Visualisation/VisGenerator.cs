@@ -1,5 +1,5 @@
 using GCS.fGCS;
-using GCS.Generator.RedevLanguageGrammarGenerator;
+using static GCS.Generator.RedevLanguageGrammarGenerator;
 using GCS.GCSBase;
 using GCS.GCSBase.Helpers;
 using GCS.InputData;

@@ -1,4 +1,3 @@
-using GCS.GCSBase.Individual;
 using System;
 using GCS.GCSBase.GeneticAlgorithm.GARuleSelection;
 
