@@ -374,7 +374,7 @@ namespace GCS.GCS
         {
             // The relative path has to exist beforehand. hhmmss is a 12-hour clock, so two saves
             // twelve hours apart use the same name.
-            using (StreamWriter outfile = new StreamWriter("..\\..\\trees\\tree" + DateTime.Now.ToString("hhmmss") + ".txt"))
+            using (StreamWriter outfile = new StreamWriter("../../trees/tree" + DateTime.Now.ToString("hhmmss") + ".txt"))
             {
                 foreach (TestExample ex in resultsMap.Keys)
                 {

@@ -92,8 +92,8 @@ namespace GCS.sGCS.test
         {
             // Both files are written next to the executing assembly, overwriting earlier output.
             String curPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            String filePath = curPath + "\\ROCPoints.txt";
-            String bitmapPath = curPath + "\\ROCCurve.bmp";
+            String filePath = curPath + "/ROCPoints.txt";
+            String bitmapPath = curPath + "/ROCCurve.bmp";
             using (StreamWriter writer = File.CreateText(filePath))
             {
                 for (int i = 0; i < lines.Count; i++)
