@@ -15,7 +15,7 @@ namespace Tests.A
         public const string Name = "GCS.exe run folder";
 
         public static readonly string Path = System.IO.Path.GetFullPath(System.IO.Path.Combine(
-            System.IO.Path.GetDirectoryName(typeof(RunFolder).Assembly.Location), "../../../../src/bin/Debug"));
+            AppDomain.CurrentDomain.BaseDirectory, "../../../../src/bin/Debug"));
 
         public RunFolder()
         {
