@@ -2,7 +2,6 @@ using System;
 using Irrlicht;
 using Irrlicht.Core;
 using Irrlicht.Video;
-using Irrlicht.GUI;
 using Irrlicht.Scene;
 
 using System.Windows.Forms;

@@ -7,7 +7,6 @@ using GCS.Objects.Simulation;
 using GCS.Objects.Resources;
 using Irrlicht.Core;
 using GCS.Support;
-using GCS.UI;
 
 namespace GCS
 {

@@ -50,9 +50,9 @@ namespace GCS.Objects.Resources
 				myDefaultAttributes.Add(thisProperty.Attributes["name"].Value, thisProperty.Attributes["value"].Value);
 			}
 			// Set after the XML attributes so they override same-named entries. They use the
-			// assigned ID; for example, id "crate" gives directory "Objects3d\crate\".
+			// assigned ID; for example, id "crate" gives directory "Objects3d/crate/".
 			myDefaultAttributes["objecttype"] = myUID.ID;
-			myDefaultAttributes["directory"] = @"Objects3d\" + myUID.ID + "\\";
+			myDefaultAttributes["directory"] = "Objects3d/" + myUID.ID + "/";
 			// Actions definition
 			myDefaultActions = new ArrayList();
 			foreach (XmlNode action in MetaDoc.SelectNodes("object/actions/action"))

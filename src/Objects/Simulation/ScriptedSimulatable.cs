@@ -68,7 +68,7 @@ namespace GCS.Objects.Simulation
 			lua["myWorld"] = mySimulator;
 			lua["mySelf"] = this;
 			// The action must be listed and its state value names the script file. For example,
-			// directory "Objects3d\crate\" with "open"="open.lua" runs "Objects3d\crate\open.lua".
+			// directory "Objects3d/crate/" with "open"="open.lua" runs "Objects3d/crate/open.lua".
 			// Unknown names do nothing.
 			if (Actions.Contains(ActionName) && myState.ContainsKey(ActionName))
 			{

@@ -2,7 +2,6 @@ using System;
 using Irrlicht;
 using Irrlicht.Core;
 using Irrlicht.Video;
-using Irrlicht.GUI;
 using Irrlicht.Scene;
 
 namespace GCS.Objects.Simulation
@@ -185,8 +184,8 @@ namespace GCS.Objects.Simulation
 			{
 				if (myState.ContainsKey("mesh"))
 				{
-					// The file name is relative to "directory". For example, "Objects3d\crate\"
-					// plus "crate.obj" gives "Objects3d\crate\crate.obj".
+					// The file name is relative to "directory". For example, "Objects3d/crate/"
+					// plus "crate.obj" gives "Objects3d/crate/crate.obj".
 					return (string)myState["directory"] + (string)myState["mesh"];
 				}
 				else

@@ -1,0 +1,2 @@
+-- Each step the crate grows one step older.
+myNewState["age"] = myState["age"] + 1

@@ -1,0 +1,2 @@
+-- Opens the crate.
+myNewState["opened"] = "yes"

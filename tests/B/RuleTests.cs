@@ -1,0 +1,131 @@
+using System;
+using System.IO;
+using System.Linq;
+using GCS.Objects;
+using GCS.Objects.Resources;
+using GCS.Objects.Simulation;
+using Irrlicht.Core;
+using Xunit;
+
+namespace Tests.B
+{
+	/// <summary>
+	/// The rules that the jobs rest on: the two phases of a step, ID reuse, typing from a resource,
+	/// and what fits where.
+	/// </summary>
+	[Collection(SimFolder.Name)]
+	public class RuleTests
+	{
+		/// <summary>
+		/// Sets "n" to the other one's "n" plus one.
+		/// </summary>
+		private class Follower : BaseSimulatable
+		{
+			public Follower Other;
+
+			public Follower(Simulator world, int n) : base(world)
+			{
+				State["n"] = n;
+			}
+
+			public override void DetermineNextState()
+			{
+				base.DetermineNextState();
+				NextState["n"] = (int)Other.State["n"] + 1;
+			}
+		}
+
+		[Fact]
+		public void AStepDeterminesEveryNextStateBeforeAnyIsAdopted()
+		{
+			Simulator world = new Simulator();
+			Follower a = new Follower(world, 0);
+			Follower b = new Follower(world, 10);
+			a.Other = b;
+			b.Other = a;
+			world.Step();
+			Assert.Equal(11, a.State["n"]);
+			Assert.Equal(1, b.State["n"]);
+		}
+
+		[Fact]
+		public void FreedIDsAreReusedOldestFirstThenNumbersGoOnPastTakenOnes()
+		{
+			IDNamespace ids = new IDNamespace();
+			BaseSimulatable owner = new BaseSimulatable();
+			UID[] uids = Enumerable.Range(0, 3).Select(i => new UID(ids, owner)).ToArray();
+			Assert.Equal(new[] { "0", "1", "2" }, uids.Select(u => u.ID));
+			ids.Free("1");
+			ids.Free("0");
+			Assert.Equal("1", new UID(ids, owner).ID);
+			Assert.Equal("0", new UID(ids, owner).ID);
+			Assert.Equal("4", new UID(ids, owner, "4").ID);
+			// A taken suggestion falls back to the next free number, which skips the taken 4.
+			Assert.Equal("3", new UID(ids, owner, "4").ID);
+			Assert.Equal("5", new UID(ids, owner).ID);
+			Assert.False(uids[2].SetID("5"));
+			Assert.Equal("2", uids[2].ID);
+			Assert.True(uids[2].SetID("x"));
+			Assert.Same(owner, ids.LookupByID("x"));
+			Assert.Null(ids.LookupByID("2"));
+			Assert.Equal("2", new UID(ids, owner).ID);
+		}
+
+		[Fact]
+		public void AResourceTypesAThingAndARepeatedIDGetsAnotherOne()
+		{
+			ResourceManager resources = new ResourceManager("Objects");
+			resources.SearchDirectory("Objects3d");
+			Resource crate = (Resource)resources.Namespace.LookupByID("crate");
+			ScriptedSimulatable thing = new ScriptedSimulatable();
+			thing.State["age"] = 9;
+			crate.Type(thing);
+			Assert.Equal("0", thing.State["age"]);
+			Assert.Equal("crate.obj", thing.State["mesh"]);
+			Assert.Equal("crate", thing.State["objecttype"]);
+			Assert.Equal("Objects3d/crate/", thing.State["directory"]);
+			Assert.Equal(new[] { "stepscript", "open" }, thing.Actions.Cast<string>());
+
+			resources.SearchDirectory("Objects3d");
+			Assert.Equal(4, resources.Namespace.Items.Count);
+			Assert.All(resources.Namespace.IDArray.Cast<Resource>(), r => Assert.Equal(r.ID.ID, resources.Namespace.LookupByID(r.ID.ID).ID.ID));
+		}
+
+		[Fact]
+		public void AThingWhoseMeshIsMissingIsNotBuilt()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "gcs-sim-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(folder);
+			File.WriteAllText(Path.Combine(folder, "nomesh.xml"), "<object id=\"nomesh\" type=\"Simulatable3d\"><description/>"
+				+ "<attributes><attribute name=\"mesh\" value=\"missing.obj\" /></attributes></object>");
+			ResourceManager resources = new ResourceManager("Objects");
+			resources.SearchDirectory(folder);
+			Simulator3d sim = new Simulator3d();
+			Exception error = Assert.Throws<Exception>(() => new Simulatable3d(sim, (Resource)resources.Namespace.LookupByID("nomesh")));
+			Assert.Equal("Mesh Not Found!", error.Message);
+			sim.View.CloseDevice();
+			Directory.Delete(folder, true);
+		}
+
+		[Fact]
+		public void AThingFitsWhereNoOtherNodeIsInTheWay()
+		{
+			Simulator3d sim = new Simulator3d();
+			ResourceManager resources = new ResourceManager("Objects");
+			resources.SearchDirectory("Objects3d");
+			Resource crate = (Resource)resources.Namespace.LookupByID("crate");
+			Simulatable3d fixedOne = new Simulatable3d(sim, crate);
+			Simulatable3d moving = new Simulatable3d(sim, crate);
+			Assert.True(sim.PlaceAt(moving, new Vector3D(5, 5, 5)));
+			// Its own node is never in its way.
+			Assert.True(sim.WillFit(new Vector3D(5, 5, 5.5F), moving));
+			Assert.False(sim.WillFit(new Vector3D(0.9F, -0.9F, 0), moving));
+			Assert.True(sim.WillFit(new Vector3D(1, 0, 0), moving));
+			fixedOne.Node.Scale = new Vector3D(3, 3, 3);
+			Assert.False(sim.WillFit(new Vector3D(1.9F, 0, 0), moving));
+			Assert.False(sim.PlaceAt(moving, new Vector3D(1.9F, 0, 0)));
+			JobTests.AssertAt(moving, 5, 5, 5);
+			sim.View.CloseDevice();
+		}
+	}
+}
