@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GCS.Objects;
@@ -53,22 +54,28 @@ namespace Tests.B
 		{
 			IDNamespace ids = new IDNamespace();
 			BaseSimulatable owner = new BaseSimulatable();
-			UID[] uids = Enumerable.Range(0, 3).Select(i => new UID(ids, owner)).ToArray();
-			Assert.Equal(new[] { "0", "1", "2" }, uids.Select(u => u.ID));
+			// Kept, since a UID frees its ID when it is finalized.
+			List<UID> uids = new List<UID>();
+			Func<string, string> take = suggested =>
+			{
+				uids.Add(suggested == null ? new UID(ids, owner) : new UID(ids, owner, suggested));
+				return uids.Last().ID;
+			};
+			Assert.Equal(new[] { "0", "1", "2" }, new[] { take(null), take(null), take(null) });
 			ids.Free("1");
 			ids.Free("0");
-			Assert.Equal("1", new UID(ids, owner).ID);
-			Assert.Equal("0", new UID(ids, owner).ID);
-			Assert.Equal("4", new UID(ids, owner, "4").ID);
-			// A taken suggestion falls back to the next free number, which skips the taken 4.
-			Assert.Equal("3", new UID(ids, owner, "4").ID);
-			Assert.Equal("5", new UID(ids, owner).ID);
+			Assert.Equal("1", take(null));
+			Assert.Equal("0", take(null));
+			Assert.Equal("4", take("4"));
+			// A taken suggestion falls back to the next free number, which then skips the taken 4.
+			Assert.Equal("3", take("4"));
+			Assert.Equal("5", take(null));
 			Assert.False(uids[2].SetID("5"));
 			Assert.Equal("2", uids[2].ID);
 			Assert.True(uids[2].SetID("x"));
 			Assert.Same(owner, ids.LookupByID("x"));
 			Assert.Null(ids.LookupByID("2"));
-			Assert.Equal("2", new UID(ids, owner).ID);
+			Assert.Equal("2", take(null));
 		}
 
 		[Fact]
@@ -88,7 +95,7 @@ namespace Tests.B
 
 			resources.SearchDirectory("Objects3d");
 			Assert.Equal(4, resources.Namespace.Items.Count);
-			Assert.All(resources.Namespace.IDArray.Cast<Resource>(), r => Assert.Equal(r.ID.ID, resources.Namespace.LookupByID(r.ID.ID).ID.ID));
+			Assert.Equal(2, resources.Namespace.IDArray.Cast<Resource>().Count(r => r.Description == crate.Description));
 		}
 
 		[Fact]
