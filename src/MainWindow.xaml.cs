@@ -755,8 +755,8 @@ namespace GCS
 
         /// <summary>
         /// Turns the current survey rectangle into a numbered route. The corners go to
-        /// mpModel.GetMappingWPT in the order A, B, C, D, with the spacing, photo, guide, angle,
-        /// offset and direction values from mpViewModel. The returned nodes become waypoints
+        /// mpModel.GetMappingWPT in the order A, B, C, D, with the altitude, spacing, photo, guide,
+        /// angle, offset and direction values from mpViewModel. The returned nodes become waypoints
         /// numbered from 1, are copied into current_wpt, and replace the markers and route on the
         /// map. WPPlotting_Flag is then cleared, so mouse moves stop resizing the rectangle.
         /// </summary>
@@ -805,7 +805,7 @@ namespace GCS
             }
             else
             {
-                List<MappingModel.WPTNode> l_test = mpModel.GetMappingWPT(WPTNodeList, 100, mpViewModel.AirLine_Distance, mpViewModel.TakePhoto_Distance, mpViewModel.GuidePointDistance, mpViewModel.Angle, mpViewModel.HDistance, mpViewModel.VDistance, mpViewModel.Direction, 5);
+                List<MappingModel.WPTNode> l_test = mpModel.GetMappingWPT(WPTNodeList, mpViewModel.Altitude, mpViewModel.AirLine_Distance, mpViewModel.TakePhoto_Distance, mpViewModel.GuidePointDistance, mpViewModel.Angle, mpViewModel.HDistance, mpViewModel.VDistance, mpViewModel.Direction, 5);
                 
                 // The editable list is cleared and refilled, so any hand-placed route is replaced
                 // by the survey route.
@@ -1966,7 +1966,7 @@ namespace GCS
                 MainMap.Markers.Add(Marker_C);
 
                 GMapMarker Marker_D = new GMapMarker(mapping_Point_D);
-                Marker_D.Shape = new CustomMarker.WayPointMarker(this, Marker_A, "D", 4);
+                Marker_D.Shape = new CustomMarker.WayPointMarker(this, Marker_D, "D", 4);
                 Marker_D.Offset = new System.Windows.Point(-15, -40);
                 Marker_D.ZIndex = Int32.MaxValue;
                 MainMap.Markers.Add(Marker_D);
@@ -2611,11 +2611,11 @@ namespace GCS
                         else if (barViewModel.CurrentSizeToSendWPT == barViewModel.MaxSizeToSendWPT)
                         {
                             // The reference bytes pack current_wpt, which still holds the
-                            // emergency point at its head, with the calibration offsets negated.
+                            // emergency point at its head, with the calibration offsets of the upload.
                             // Any differing byte ends verification with an error. A full match
                             // reports success, takes the emergency point off the list and restarts
                             // polling at 1000 ms.
-                            byte[] buf = GCSProtocol.Parse.Pack_WPT(current_wpt,(-1)*mwvm.LngOffset,(-1)*mwvm.LatOffset);
+                            byte[] buf = GCSProtocol.Parse.Pack_WPT(current_wpt,mwvm.LngOffset,mwvm.LatOffset);
                             if (recBuffer2.Count == buf.Length)
                             {
                                 for (int i = 0; i < buf.Length; i++)
@@ -2697,7 +2697,7 @@ namespace GCS
                 
                 if (mwvm.AutoSendState && (request_cnt & 0x7F) != 0)
                 {
-                    rssi = (packet_ok_num * 100) / (((request_cnt&0x7E))*3);   
+                    rssi = (packet_ok_num * 100) / (((request_cnt&0x7F))*3);   
 
                 }
                 if (!mwvm.AutoSendState && (request_cnt & 0x7F) != 0)
