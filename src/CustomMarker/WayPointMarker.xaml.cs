@@ -4,7 +4,7 @@
  * this waypoint. Pressing the left button captures the mouse; moving with it held, when the
  * creator allows dragging, moves the marker to the cursor's map coordinate and raises
  * MainWindowViewModel.MarkerCaptured, so MainWindow's mouse-move handler moves the waypoint in the
- * route too. Its title is its tool tip. The control centres the marker on its coordinate and lifts it while hovered.
+ * route too. Its title is its tool tip, and it centres the marker on its coordinate.
  */
 using System.Windows;
 using System.Windows.Input;
@@ -92,13 +92,11 @@ namespace GCS.CustomMarker
 
         void MarkerControl_MouseLeave(object sender, MouseEventArgs e)
         {
-            Marker.ZIndex -= 10000;
             MainWindowViewModel.ID = 10000;
         }
 
         void MarkerControl_MouseEnter(object sender, MouseEventArgs e)
         {
-            Marker.ZIndex += 10000;
             MainWindowViewModel.ID = ID;
         }
     }

@@ -127,7 +127,7 @@ namespace GMap.NET.WindowsPresentation
         public event PropertyChangedEventHandler PropertyChanged;
 
         public PointLatLng Position { get { return position; } set { position = value; Changed("Position"); } }
-        public UIElement Shape { get { return shape; } set { shape = value; Changed("Shape"); } }
+        public UIElement Shape { get { return shape; } set { if (shape != value) { shape = value; Changed("Shape"); } } }
         public Point Offset { get { return offset; } set { offset = value; Changed("Offset"); } }
         public int ZIndex { get { return zIndex; } set { zIndex = value; Changed("ZIndex"); } }
 

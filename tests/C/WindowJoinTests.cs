@@ -64,5 +64,22 @@ namespace Tests.C
                 Assert.Empty(keys.Except(defined).Select(k => language + ": " + k));
             }
         }
+
+        [Theory]
+        [InlineData("MainWindow.xaml", typeof(MainWindowViewModel), null)]
+        [InlineData("Viwes/WPModifyView.xaml", typeof(WPModifyViewModel), typeof(GCS.Models.GCSProtocol.GCSProtocol.gcsprotocol_wp))]
+        [InlineData("Viwes/MappingView.xaml", typeof(MappingViewModel), null)]
+        [InlineData("Viwes/Update_FrequenceView.xaml", typeof(Update_FrequenceViewModel), null)]
+        [InlineData("Viwes/SendWPTProgress.xaml", typeof(SendWPTProgressViewModel), null)]
+        [InlineData("Viwes/ExecuteCommandNowView.xaml", typeof(ExecuteCommandNowViewModel), null)]
+        [InlineData("Viwes/TestView.xaml", typeof(CommonViewModel.OSDFrame), typeof(CommonViewModel.MENUFrame))]
+        public void EveryBindingOfAViewNamesAPropertyOfWhatMainWindowBindsItTo(string xaml, System.Type model, System.Type rows)
+        {
+            // WPF reports a binding to a missing property nowhere but in the debugger's output.
+            HashSet<string> names = new HashSet<string>(model.GetProperties().Concat(rows != null ? rows.GetProperties() : new System.Reflection.PropertyInfo[0]).Select(p => p.Name));
+            List<string> bound = Regex.Matches(File.ReadAllText(Path.Combine(Src, xaml)), @"\{Binding (\w+)").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
+            Assert.NotEmpty(bound);
+            Assert.Empty(bound.Where(b => !names.Contains(b)));
+        }
     }
 }

@@ -3,7 +3,7 @@
  *
  *   offset  size  field
  *   0       2     header 0xEB 0x90
- *   2       1     type: 0x01 REQUEST, 0x02 STATE, 0x03 MENU, 0x04 WPT
+ *   2       1     type: 0x01 REQUEST, 0x02 STATE, 0x03 MENU, 0x04 WPT_ROUTE
  *   3       2     payload length N
  *   5       N     payload
  *   5+N     4     checksum: CRC-32 (IEEE) of bytes 2 .. 4+N, that is type, length and payload
@@ -12,7 +12,7 @@
  *   REQUEST (station to aircraft, 5 bytes): id (1 byte: 0 polling, 1 command), request word (int32).
  *   STATE (aircraft to station, 78 bytes): the fields of gcsprotocol_state_t in their order.
  *   MENU (aircraft to station, 16 bytes): the fields of gcsprotocol_menu_t in their order.
- *   WPT (station to aircraft, echoed back): waypoint count (uint16), then 32 bytes a waypoint:
+ *   WPT_ROUTE (station to aircraft, which echoes it back): waypoint count (uint16), then 32 bytes a waypoint:
  *     ID (int32), Lat (double), Lng (double), Altitude (double), Act (int32).
  * A route of n waypoints is thus n * 32 + 11 bytes long.
  */
