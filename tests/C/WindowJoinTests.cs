@@ -79,7 +79,7 @@ namespace Tests.C
             HashSet<string> names = new HashSet<string>(model.GetProperties().Concat(rows != null ? rows.GetProperties() : new System.Reflection.PropertyInfo[0]).Select(p => p.Name));
             List<string> bound = Regex.Matches(File.ReadAllText(Path.Combine(Src, xaml)), @"\{Binding (\w+)").Cast<Match>().Select(m => m.Groups[1].Value).ToList();
             Assert.NotEmpty(bound);
-            Assert.Empty(bound.Where(b => !names.Contains(b)));
+            Assert.Empty(bound.Except(names));
         }
     }
 }
