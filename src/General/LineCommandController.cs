@@ -479,15 +479,14 @@ namespace GCS.General
                         generatedTestsetDatas.Add(negativeLevensteinTestSetGenerator.generateNegativeTestSet(levenNo, levenDistance, generatedTestsetDatas));
                     }
 
-                    double omphalosIndicator = new OmphalosIndicator(cnfGrammar).getOmphalosIndicator();
-
                     if (printGenReport)
                     {
+                        double omphalosIndicator = new OmphalosIndicator(cnfGrammar).getOmphalosIndicator();
                         String saveFileId = FileUtils.getDateRandFileComponent();
                         VisGenerator visGeneratornew = new VisGenerator();
                         string report = visGeneratornew.getGenerationReport(generatedCfg, cnfGrammar, omphalosIndicator, generatedTestsetDatas, REPORT_URL_PREFIX + saveFileId);
                         FileUtils.createDict(SAVE_DIR);
-                        FileUtils.saveToFile(SAVE_DIR + "\\" + saveFileId + SAVED_GEN_EXT, report);
+                        FileUtils.saveToFile(SAVE_DIR + "/" + saveFileId + SAVED_GEN_EXT, report);
                         Console.WriteLine(report);
                     }
                     else
@@ -530,8 +529,6 @@ namespace GCS.General
                     Console.WriteLine("timeout");
                     // Exit is forced because the generation task cannot be stopped and would
                     // otherwise keep the process alive.
-                    Application.Exit();
-
                     System.Environment.Exit(0);
                 }
 

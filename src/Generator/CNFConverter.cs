@@ -89,9 +89,10 @@ namespace GCS.Generator
         /// </summary>
         private void applyTerm()
         {
-            // Maps a terminal to a non-terminal X that already has a rule X -> t, so that rule is
+            // Maps a terminal to a non-terminal X whose only rule is X -> t, so that rule is
             // reused instead of adding a new one. The first matching rule wins. For example, with
-            // A -> a, the rule B -> a b becomes B -> A b'.
+            // A -> a, the rule B -> a b becomes B -> A b'. An X with other rules too derives more
+            // than t, so it is not reused.
             var ntOfTerminal = new Dictionary<GeneratorSymbol, GeneratorSymbol>();
 
             // Collect all rules with a single terminal on the right hand
@@ -100,6 +101,7 @@ namespace GCS.Generator
                 if (rule.getRightSymbols().Count == 1
                             && rule.getRightSymbols()[0].isTerminal()
                             && !ntOfTerminal.ContainsKey(rule.getRightSymbols()[0])
+                            && convertedToCNF.rules.Count(other => other.getLeftSymbol().Equals(rule.getLeftSymbol())) == 1
                         ) // single terminal on the right hand
                     ntOfTerminal[rule.getRightSymbols()[0]] = rule.getLeftSymbol(); // add to collection
             }
@@ -263,12 +265,18 @@ namespace GCS.Generator
             {
                 // Only unit rules whose single symbol is a non-terminal are replaced. A -> a
                 // stays.
-                if (rule.amIUnitRule() && !rule.getRightSymbols()[0].isTerminal())
+                if (isNonTerminalUnitRule(rule))
                 {
+                    // the non-terminals reachable from the right hand through unit rules (B, and C for B -> C)
+                    var reachable = new List<GeneratorSymbol> { rule.getRightSymbols()[0] };
+                    for (int i = 0; i < reachable.Count; i++)
+                        foreach (var rule2 in convertedToCNF.rules)
+                            if (rule2.getLeftSymbol().Equals(reachable[i]) && isNonTerminalUnitRule(rule2) && !reachable.Contains(rule2.getRightSymbols()[0]))
+                                reachable.Add(rule2.getRightSymbols()[0]);
                     // for every rule with a single non-terminal symbol on the right hand
                     foreach (var rule2 in convertedToCNF.rules)
                     {
-                        if (rule2.getLeftSymbol().Equals(rule.getRightSymbols()[0]) && !rule2.amIUnitRule())
+                        if (reachable.Contains(rule2.getLeftSymbol()) && !isNonTerminalUnitRule(rule2))
                         {
                             // find symbols appearing on the left side of the producing rule
                             // create rule A -> abcd where A -> B previously
@@ -290,12 +298,23 @@ namespace GCS.Generator
             }
         }
 
+        private bool isNonTerminalUnitRule(GeneratorRule rule)
+        {
+            return rule.amIUnitRule() && !rule.getRightSymbols()[0].isTerminal();
+        }
+
         /// <summary>
         /// Remove duplicate rules which may possibly appeared during conversion.
         /// </summary>
         private bool removeDuplicates()
         {
-            return true;
+            var unique = new List<GeneratorRule>();
+            foreach (var rule in convertedToCNF.rules)
+                if (!unique.Any(kept => kept.Equals(rule)))
+                    unique.Add(rule);
+            bool removed = unique.Count < convertedToCNF.rules.Count;
+            convertedToCNF.rules = unique;
+            return removed;
         }
 
         /// <summary>

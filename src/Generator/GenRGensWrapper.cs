@@ -47,14 +47,14 @@ namespace GCS.Generator
         {
             FileUtils.createDict("tmp");
             // The date/random component gives each call its own description file under tmp.
-            string filename = ".\\tmp\\" + FileUtils.getDateRandFileComponent();
+            string filename = "./tmp/" + FileUtils.getDateRandFileComponent();
             saveDescriptionFile(filename);
             TestData grammarToElliminate = new LocalMergedTestData();
-            // Runs the generator length times with the same size and file, and appends every
+            // Runs the generator once for each word length from 1 to length, and appends every
             // result to one collection.
             for (int i = 1; i <= length; i++)
             {
-                TestData singleCall = loadGeneratedGrammar(filename, runGenRGenS(examples, length, filename));
+                TestData singleCall = loadGeneratedGrammar(filename, runGenRGenS(examples, i, filename));
                 grammarToElliminate.getTestData().AddRange(singleCall.getTestData());
             }
             cleanUp(filename);

@@ -38,7 +38,7 @@ namespace GCS.Generator
             {
                 return;
             }
-            using (System.IO.StreamWriter file = new System.IO.StreamWriter(lang + "\\" + filename))
+            using (System.IO.StreamWriter file = new System.IO.StreamWriter(lang + "/" + filename))
             {
                 foreach (var ts in mLanguageGenerator.TerminalSymbols)
                 {

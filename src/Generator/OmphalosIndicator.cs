@@ -231,7 +231,7 @@ namespace GCS.Generator
             {
                 if (rule.Equals(cr.Rule))
                 {
-                    return true;
+                    continue;
                 }
                 // A rule without two child cells is read as a leaf, so a leaf path that has not
                 // matched the rule fails the whole check.

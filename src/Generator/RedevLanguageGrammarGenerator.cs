@@ -680,7 +680,7 @@ namespace GCS.Generator
                     doesntHaveNonTerminalsYet = false;
                 }
 
-                if (allowedToCreateNT)
+                else if (allowedToCreateNT)
                 {
                     hanging = lastlyAdded;
                     var nt = getNonTerminal();
@@ -755,7 +755,7 @@ namespace GCS.Generator
                 }
 
                 result = new GenericRule(left, symbols);
-            } while (existingRules.Contains(result));
+            } while (existingRules.Any(rule => rule.Equals(result)));
             
             mCFG.rules.Add(result);
             return result;
@@ -783,13 +783,13 @@ namespace GCS.Generator
         }
 
         /// <summary>
-        /// Nonterminals are not created once all terminals exist, or when every remaining slot is
+        /// Nonterminals are not created once all mNTermSymbols exist, or when every remaining slot is
         /// needed for hanging symbols. Terminal-only rules have no such slots, so only the first
         /// condition applies to them.
         /// </summary>
         private bool notAllowedToCreateNT(bool terminalRule)
         {
-            return mCFG.terminalSymbols.Count == mTSymbols
+            return mCFG.nonTerminalSymbols.Count == mNTermSymbols
                 || forcedToAttachHangingSymbol(0) && !terminalRule;
         }
 

@@ -41,7 +41,7 @@ namespace GCS.Generator
             }
             // Output order is all terminals, then all nonterminals, then one rule per line.
             // Readers of these files rely on this order.
-            using (System.IO.StreamWriter file = new System.IO.StreamWriter(lang + "\\" + filename))
+            using (System.IO.StreamWriter file = new System.IO.StreamWriter(lang + "/" + filename))
             {
                 foreach (var ts in mCFG.terminalSymbols)
                 {
@@ -67,7 +67,7 @@ namespace GCS.Generator
             {
                 return;
             }
-            using (System.IO.StreamWriter file = new System.IO.StreamWriter(lang + "\\" + filename))
+            using (System.IO.StreamWriter file = new System.IO.StreamWriter(lang + "/" + filename))
             {
                 // Escaped "\r\n" sequences in the text are turned into real line breaks before
                 // writing.

@@ -48,8 +48,8 @@ namespace GCS.InputData
         }
 
         /// <summary>
-        /// Builds from text in memory. Null content gives an empty set, and lines are split only on
-        /// CRLF.
+        /// Builds from text in memory. Null content gives an empty set, and lines are split on CRLF
+        /// or LF.
         /// </summary>
         public GenRGenSLoader(string filename, string content)
         {
@@ -58,7 +58,7 @@ namespace GCS.InputData
             if (content == null)
                 return;
 
-            content.Split(new string[] {"\r\n" }, StringSplitOptions.RemoveEmptyEntries).ToList().ForEach(loadExampleFromString);
+            content.Split(new string[] {"\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries).ToList().ForEach(loadExampleFromString);
         }
 
         private void loadExampleFromString(string line)
