@@ -60,6 +60,7 @@ namespace GCS.GCSBase
                     symbols.Add(symbol);
                 } else
                 {
+                    this.mGcs.getGrammar().AddRule(this.mGcs.getGrammar().getRuleFromString(line, symbols));
                     break;
                 }
             }

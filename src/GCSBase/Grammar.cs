@@ -215,6 +215,7 @@ namespace GCS.GCSBase
 
         public void setIteration(Iteration iter)
         {
+            iteration = iter;
             this.RulesContainer.setIteration(iter);
         }
 
@@ -362,6 +363,7 @@ namespace GCS.GCSBase
                 foreach (Rule rule in usedRules)
                     if (!rule.isTerminal())
                     {
+                        symbolsInUsedRules.Add(rule.Left);
                         symbolsInUsedRules.Add(rule.Right1);
                         symbolsInUsedRules.Add(rule.Right2);
                     }

@@ -228,7 +228,7 @@ namespace GCS.GCSBase
                 sumRaw += selectionSet[i].Fitness;
 
                 fitnessControlRaw[i] = 0;
-                fitnessControlRaw[i] += orderedRules[i].Fitness;
+                fitnessControlRaw[i] += selectionSet[i].Fitness;
 
                 if (i > 0)
                     fitnessControlRaw[i] += fitnessControlRaw[i - 1];
@@ -248,7 +248,7 @@ namespace GCS.GCSBase
                 }
             }
 
-            return (orderedRules[chosenRaw]);
+            return (selectionSet[chosenRaw]);
         }
 
         /// <summary>

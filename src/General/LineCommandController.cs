@@ -612,22 +612,22 @@ namespace GCS.General
                 // written.
                 if (!FileUtils.createDict(outputDict))
                     return;
-                if (!FileUtils.createDict(outputDict + "\\" + REPORTS_DICT ))
+                if (!FileUtils.createDict(outputDict + "/" + REPORTS_DICT ))
                     return;
-                if (!FileUtils.createDict(outputDict + "\\" + GRAMMARS_DICT))
+                if (!FileUtils.createDict(outputDict + "/" + GRAMMARS_DICT))
                     return;
                 foreach (var report in reports)
-                    FileUtils.copyFile(report, outputDict + "\\" + REPORTS_DICT + "\\"
+                    FileUtils.copyFile(report, outputDict + "/" + REPORTS_DICT + "/"
                         + Path.GetFileName(report));
 
                 // Report assets are copied from paths relative to the working directory.
-                FileUtils.directoryCopy("..\\..\\Reports\\js\\", outputDict + "\\" + REPORTS_DICT + "\\js\\", true);
-                FileUtils.directoryCopy("..\\..\\Reports\\amcharts\\", outputDict + "\\" + REPORTS_DICT + "\\amcharts\\", true);
-                FileUtils.directoryCopy("..\\..\\Reports\\css\\", outputDict + "\\" + REPORTS_DICT + "\\css\\", true);
-                FileUtils.directoryCopy("..\\..\\Reports\\fonts\\", outputDict + "\\" + REPORTS_DICT + "\\fonts\\", true);
-                grammarFileName = outputDict + "\\" + GRAMMARS_DICT + "\\" + "gmr" + FileUtils.getDateRandFileComponent() + ".gcs";
+                FileUtils.directoryCopy("../../Reports/js/", outputDict + "/" + REPORTS_DICT + "/js/", true);
+                FileUtils.directoryCopy("../../Reports/amcharts/", outputDict + "/" + REPORTS_DICT + "/amcharts/", true);
+                FileUtils.directoryCopy("../../Reports/css/", outputDict + "/" + REPORTS_DICT + "/css/", true);
+                FileUtils.directoryCopy("../../Reports/fonts/", outputDict + "/" + REPORTS_DICT + "/fonts/", true);
+                grammarFileName = outputDict + "/" + GRAMMARS_DICT + "/" + "gmr" + FileUtils.getDateRandFileComponent() + ".gcs";
                 saveGrammarToFile(grammarFileName);
-                String csvPath = outputDict + "\\resuls.csv";
+                String csvPath = outputDict + "/resuls.csv";
                 // The header is written only when the CSV is first created; later runs append
                 // rows.
                 if (!File.Exists(csvPath))

@@ -44,9 +44,14 @@ namespace GCS.GCSBase.Helpers
             File.Copy(source, destination, true);
         }
 
+        /// <summary>
+        /// A missing source folder copies nothing.
+        /// </summary>
         public static void directoryCopy(string source, string destination, bool recursive)
         {
             DirectoryInfo dir = new DirectoryInfo(source);
+            if (!dir.Exists)
+                return;
             Directory.CreateDirectory(destination);
             foreach (FileInfo file in dir.GetFiles())
                 file.CopyTo(Path.Combine(destination, file.Name), true);
