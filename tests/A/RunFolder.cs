@@ -15,7 +15,7 @@ namespace Tests.A
         public const string Name = "GCS.exe run folder";
 
         public static readonly string Path = System.IO.Path.GetFullPath(System.IO.Path.Combine(
-            System.IO.Path.GetDirectoryName(typeof(RunFolder).Assembly.Location), "../../../../src/bin/Debug"));
+            System.IO.Path.GetDirectoryName(new Uri(typeof(RunFolder).Assembly.CodeBase).LocalPath), "../../../../src/bin/Debug"));
 
         public RunFolder()
         {
