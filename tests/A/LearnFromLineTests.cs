@@ -22,13 +22,13 @@ namespace Tests.A
             string output = RunFolder.NewTempFolder();
             Assert.True(new LineCommandController().runSimulationFromLine(new[] {
                 "-i", AbbadingoFormatDBLoader.TOY, "-o", output, "-a", algorithm,
-                "-p", "maxEvolutionarySteps", "3", "-p", "crowdingFactor", "-t" }));
+                "-p", "maxEvolutionarySteps", "3", "-p", "isPerfectlyFitStopConditionAllowed", "false", "-p", "crowdingFactor", "-t" }));
 
             string[] csv = File.ReadAllLines(Path.Combine(output, "resuls.csv"));
             Assert.Equal(2, csv.Length);
             Assert.StartsWith("Algoritm;", csv[0]);
             string[] row = csv[1].Split(';');
-            Assert.Equal(new[] { algorithm, "Default", "maxEvolutionarySteps=3", "toy.txt", "Learning Set" }, row.Take(5));
+            Assert.Equal(new[] { algorithm, "Default", "maxEvolutionarySteps=3, isPerfectlyFitStopConditionAllowed=false", "toy.txt", "Learning Set" }, row.Take(5));
             int[] counts = row.Skip(5).Take(4).Select(int.Parse).ToArray();
             Assert.Equal(5, counts[0] + counts[3]);
             Assert.Equal(14, counts[1] + counts[2]);

@@ -30,7 +30,7 @@ namespace Tests.C
             object recipient = new object();
             HashSet<string> sent = new HashSet<string>();
             foreach (string token in tokens)
-                Messenger.Default.Register<object>(recipient, token, m => sent.Add(token));
+                Messenger.Default.Register<object>(recipient, token, m => sent.Add(token), true);
 
             object[] viewModels = { new MainWindowViewModel(), new WPModifyViewModel(), new MappingViewModel(), new Update_FrequenceViewModel(),
                 new SendWPTProgressViewModel(), new ExecuteCommandNowViewModel(), new CommonViewModel() };
