@@ -479,15 +479,14 @@ namespace GCS.General
                         generatedTestsetDatas.Add(negativeLevensteinTestSetGenerator.generateNegativeTestSet(levenNo, levenDistance, generatedTestsetDatas));
                     }
 
-                    double omphalosIndicator = new OmphalosIndicator(cnfGrammar).getOmphalosIndicator();
-
                     if (printGenReport)
                     {
+                        double omphalosIndicator = new OmphalosIndicator(cnfGrammar).getOmphalosIndicator();
                         String saveFileId = FileUtils.getDateRandFileComponent();
                         VisGenerator visGeneratornew = new VisGenerator();
                         string report = visGeneratornew.getGenerationReport(generatedCfg, cnfGrammar, omphalosIndicator, generatedTestsetDatas, REPORT_URL_PREFIX + saveFileId);
                         FileUtils.createDict(SAVE_DIR);
-                        FileUtils.saveToFile(SAVE_DIR + "\\" + saveFileId + SAVED_GEN_EXT, report);
+                        FileUtils.saveToFile(SAVE_DIR + "/" + saveFileId + SAVED_GEN_EXT, report);
                         Console.WriteLine(report);
                     }
                     else
@@ -530,8 +529,6 @@ namespace GCS.General
                     Console.WriteLine("timeout");
                     // Exit is forced because the generation task cannot be stopped and would
                     // otherwise keep the process alive.
-                    Application.Exit();
-
                     System.Environment.Exit(0);
                 }
 
@@ -612,22 +609,22 @@ namespace GCS.General
                 // written.
                 if (!FileUtils.createDict(outputDict))
                     return;
-                if (!FileUtils.createDict(outputDict + "\\" + REPORTS_DICT ))
+                if (!FileUtils.createDict(outputDict + "/" + REPORTS_DICT ))
                     return;
-                if (!FileUtils.createDict(outputDict + "\\" + GRAMMARS_DICT))
+                if (!FileUtils.createDict(outputDict + "/" + GRAMMARS_DICT))
                     return;
                 foreach (var report in reports)
-                    FileUtils.copyFile(report, outputDict + "\\" + REPORTS_DICT + "\\"
+                    FileUtils.copyFile(report, outputDict + "/" + REPORTS_DICT + "/"
                         + Path.GetFileName(report));
 
                 // Report assets are copied from paths relative to the working directory.
-                FileUtils.directoryCopy("..\\..\\Reports\\js\\", outputDict + "\\" + REPORTS_DICT + "\\js\\", true);
-                FileUtils.directoryCopy("..\\..\\Reports\\amcharts\\", outputDict + "\\" + REPORTS_DICT + "\\amcharts\\", true);
-                FileUtils.directoryCopy("..\\..\\Reports\\css\\", outputDict + "\\" + REPORTS_DICT + "\\css\\", true);
-                FileUtils.directoryCopy("..\\..\\Reports\\fonts\\", outputDict + "\\" + REPORTS_DICT + "\\fonts\\", true);
-                grammarFileName = outputDict + "\\" + GRAMMARS_DICT + "\\" + "gmr" + FileUtils.getDateRandFileComponent() + ".gcs";
+                FileUtils.directoryCopy("../../Reports/js/", outputDict + "/" + REPORTS_DICT + "/js/", true);
+                FileUtils.directoryCopy("../../Reports/amcharts/", outputDict + "/" + REPORTS_DICT + "/amcharts/", true);
+                FileUtils.directoryCopy("../../Reports/css/", outputDict + "/" + REPORTS_DICT + "/css/", true);
+                FileUtils.directoryCopy("../../Reports/fonts/", outputDict + "/" + REPORTS_DICT + "/fonts/", true);
+                grammarFileName = outputDict + "/" + GRAMMARS_DICT + "/" + "gmr" + FileUtils.getDateRandFileComponent() + ".gcs";
                 saveGrammarToFile(grammarFileName);
-                String csvPath = outputDict + "\\resuls.csv";
+                String csvPath = outputDict + "/resuls.csv";
                 // The header is written only when the CSV is first created; later runs append
                 // rows.
                 if (!File.Exists(csvPath))
