@@ -168,8 +168,8 @@ namespace GCS.fGCS
                 }
 
                 // A single-symbol example gets start covering instead of terminal covering, since
-                // its only cell is the top one.
-                if (!foundRule & positive)
+                // its only cell is the top one. Terminal covering runs only while it is allowed.
+                if (!foundRule & positive && (settings.isTerminalCoveringAllowed || sequence.Length == 1))
                 {
                     Rule tmpRule;
                     if (sequence.Length > 1)

@@ -4,6 +4,7 @@ using GCS;
 using GCS.GCSBase;
 using GCS.GCSBase.CYK;
 using GCS.GCSBase.GeneticAlgorithm.GARuleSelection;
+using GCS.InputData;
 using GCS.Visualisation;
 using Xunit;
 
@@ -28,6 +29,28 @@ namespace Tests.A
             cyk.CYKResult("aabab", grammar, true);
             Assert.NotEmpty(grammar.Rules);
             Assert.True(cyk.CYKResult("aabab", grammar, false).MParsed);
+        }
+
+        /// <summary>
+        /// Benchmarks only measure: no covering, not even of a terminal no rule derives yet.
+        /// </summary>
+        [Theory]
+        [InlineData("GCS")]
+        [InlineData("sGCS")]
+        [InlineData("fGCS")]
+        public void TheBenchmarkAddsNoRules(string algorithm)
+        {
+            Settings settings = new Settings();
+            GCS.GCS.GCSBase learner = algorithm == "GCS" ? new GCS.GCS.GCS(settings)
+                : algorithm == "sGCS" ? (GCS.GCS.GCSBase)new GCS.sGCS.sGCS(settings) : new GCS.fGCS.FGCS(settings);
+            LocalMergedTestData data = new LocalMergedTestData();
+            data.getTestData().Add(new TestExample("ab", true));
+            learner.setTestData(data);
+            learner.resetGrammar();
+            int rules = learner.getGrammar().Rules.Count;
+
+            Assert.Equal(1, learner.benchmarkRun().falseNegative);
+            Assert.Equal(rules, learner.getGrammar().Rules.Count);
         }
 
         [Theory]

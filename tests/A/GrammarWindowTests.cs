@@ -83,7 +83,9 @@ namespace Tests.A
                     .ToDictionary(l => l.Split(':')[0], l => l.Split(' ')[1]);
                 Assert.Equal(5, int.Parse(results["TruePositive"]) + int.Parse(results["FalseNegative"]));
                 Assert.Equal(14, int.Parse(results["TrueNegative"]) + int.Parse(results["FalsePositive"]));
-                Assert.NotEqual(0, window.Get<ListBox>("lstRules").Items.Count);
+                var controller = (GCS.UI.Controllers.GCSController)typeof(GrammarWindow)
+                    .GetField("gcsController", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(window);
+                Assert.Equal(controller.getGCS().getGrammar().Rules.Select(r => r.ToString()), window.Get<ListBox>("lstRules").Items.Cast<string>());
                 string report = window.Get<TextBox>("txtReport").Text;
                 Assert.StartsWith(reportName, Path.GetFileName(report));
                 Assert.Contains("Max evolutionary steps</td><td>3</td>", File.ReadAllText(report));

@@ -79,8 +79,8 @@ namespace GCS.GCSBase.CYK
                         PArray[i, j, k] = defaultValue;
                 }
 
-            // Spans of length one: terminal rules, else terminal covering (start covering when the
-            // single cell is also the top cell).
+            // Spans of length one: terminal rules, else terminal covering while it is allowed (start
+            // covering when the single cell is also the top cell).
             for (int i = 0; i < n; i++)
             {
                 bool found = false;
@@ -93,7 +93,7 @@ namespace GCS.GCSBase.CYK
                         RulesTable[0, i].Add(new CellRule(rule));
                     }
 
-                if (!found && positive && (n > 1 || settings.isStartCoveringAllowed))
+                if (!found && positive && (n > 1 ? settings.isTerminalCoveringAllowed : settings.isStartCoveringAllowed))
                 {
                     Rule rule = n > 1 ? covering.TerminalCovering(grammar, sequence[i]) : covering.StartCovering(grammar, sequence[i]);
                     rule.TmpUsed = true;

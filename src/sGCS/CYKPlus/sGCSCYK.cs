@@ -136,9 +136,10 @@ namespace GCS.sGCS.CYKPlus
                     }
                 }
 
-                // Covering is applied only to positive examples. A one-symbol sequence needs start
-                // covering, because its single cell is also the top cell.
-                if (!wasInserted && positive)
+                // Covering is applied only to positive examples, terminal covering only while it is
+                // allowed. A one-symbol sequence needs start covering, because its single cell is
+                // also the top cell.
+                if (!wasInserted && positive && (settings.isTerminalCoveringAllowed || sequence.Length == 1))
                 {
                     Rule rule;
                     if (sequence.Length > 1)
