@@ -1,6 +1,6 @@
 // STAND-IN for LuaInterface, the .NET binding of Lua that no package registry serves. It holds the
 // members that program B calls and hands each one on to the served NLua package, which runs real
-// Lua 5.4 (its native library, or Debian's where that does not load: see lua54.config).
+// Lua 5.4 (on Linux through Debian's Lua library: see lua54.config).
 using System;
 using System.Runtime.InteropServices;
 

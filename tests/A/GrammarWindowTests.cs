@@ -32,7 +32,7 @@ namespace Tests.A
                 return (T)Controls[name];
             }
 
-            public void Click(string name, params string[] answers)
+            public void Press(string name, params string[] answers)
             {
                 foreach (string answer in answers)
                     Answers.Enqueue(answer);
@@ -53,7 +53,7 @@ namespace Tests.A
             Window window = new Window();
             window.Show();
             window.Get<ComboBox>("cmbAlgorithm").SelectedItem = algorithm;
-            window.Click("btnLoadSettings", settings);
+            window.Press("btnLoadSettings", settings);
             return window;
         }
 
@@ -73,8 +73,8 @@ namespace Tests.A
             using (Window window = Open(algorithm, 3))
             {
                 Assert.False(window.Get<Button>("btnLearn").Enabled);
-                window.Click("btnLoadSet", Path.GetFullPath(AbbadingoFormatDBLoader.TOY));
-                window.Click("btnLearn");
+                window.Press("btnLoadSet", Path.GetFullPath(AbbadingoFormatDBLoader.TOY));
+                window.Press("btnLearn");
 
                 ProgressBar progress = window.Get<ProgressBar>("prgLearning");
                 Assert.Equal(3, progress.Maximum);
@@ -97,14 +97,14 @@ namespace Tests.A
         {
             using (Window window = Open("GCS", 1))
             {
-                window.Click("btnLoadSet", new string[] { null });
+                window.Press("btnLoadSet", new string[] { null });
                 Assert.False(window.Get<Button>("btnLearn").Enabled);
 
-                window.Click("btnLoadGenRGenS", Write("genrgens.txt", "3", "a b", "a a b b", "a a a b b b"));
+                window.Press("btnLoadGenRGenS", Write("genrgens.txt", "3", "a b", "a a b b", "a a a b b b"));
                 Assert.EndsWith("genrgens.txt: 3 examples", window.Get<Label>("lblStatus").Text);
-                window.Click("btnLoadAmyloid");
+                window.Press("btnLoadAmyloid");
                 Assert.Equal("Amyloid Database: 36 examples", window.Get<Label>("lblStatus").Text);
-                window.Click("btnLearn");
+                window.Press("btnLearn");
                 Assert.Equal("Learning ended", window.Get<Label>("lblStatus").Text);
             }
         }
@@ -115,7 +115,7 @@ namespace Tests.A
             using (Window window = Open("GCS", 7))
             {
                 string saved = Path.Combine(folder, "saved.xml");
-                window.Click("btnSaveSettings", saved);
+                window.Press("btnSaveSettings", saved);
                 Assert.Equal(7, Settings.loadFromXml(saved).maxEvolutionarySteps);
             }
         }
@@ -127,18 +127,18 @@ namespace Tests.A
             string grammar = Write("anbn.gcs", new[] { "$", "A", "B", "C", "a", "b" }.Concat(rules).ToArray());
             using (Window window = Open("GCS", 1))
             {
-                window.Click("btnLoadGrammar", grammar);
+                window.Press("btnLoadGrammar", grammar);
                 Assert.Equal(rules.OrderBy(r => r), window.Get<ListBox>("lstRules").Items.Cast<string>().OrderBy(r => r));
 
                 foreach (var example in new Dictionary<string, string> { { "aaabbb", "accepted" }, { "aabbb", "rejected" }, { "abab", "rejected" } })
                 {
                     window.Get<TextBox>("txtExample").Text = example.Key;
-                    window.Click("btnTest");
+                    window.Press("btnTest");
                     Assert.Equal(example.Value, window.Get<Label>("lblTestResult").Text);
                 }
 
                 string saved = Path.Combine(folder, "saved.gcs");
-                window.Click("btnSaveGrammar", saved);
+                window.Press("btnSaveGrammar", saved);
                 Assert.Equal(rules.OrderBy(r => r), File.ReadAllLines(saved).Where(l => l.Contains("->")).OrderBy(r => r));
             }
         }
@@ -153,11 +153,11 @@ namespace Tests.A
             using (Window window = Open("GCS", 1))
             {
                 Assert.False(window.Get<Button>("btnSaveTrees").Enabled);
-                window.Click("btnLoadGrammar", grammar);
-                window.Click("btnLoadSet", Path.GetFullPath(AbbadingoFormatDBLoader.TOY));
-                window.Click("btnLearn");
+                window.Press("btnLoadGrammar", grammar);
+                window.Press("btnLoadSet", Path.GetFullPath(AbbadingoFormatDBLoader.TOY));
+                window.Press("btnLearn");
                 string[] before = Directory.GetFiles("../../trees", "*.txt");
-                window.Click("btnSaveTrees");
+                window.Press("btnSaveTrees");
                 string tree = Directory.GetFiles("../../trees", "*.txt").Except(before).Single();
                 string[] lines = File.ReadAllLines(tree);
                 File.Delete(tree);
@@ -173,9 +173,9 @@ namespace Tests.A
             string set = Write("small.txt", "2 2", "1 2 a b", "0 2 b a");
             using (Window window = Open("sGCS", 1))
             {
-                window.Click("btnLoadSet", set);
-                window.Click("btnLearn");
-                window.Click("btnROC");
+                window.Press("btnLoadSet", set);
+                window.Press("btnLearn");
+                window.Press("btnROC");
 
                 Assert.StartsWith("ROC test: best threshold P=", window.Get<Label>("lblStatus").Text);
                 Assert.NotNull(window.Get<PictureBox>("picROC").Image);
