@@ -4,6 +4,7 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using GCS.GCSBase;
+using GCS.General;
 using GCS.InputData;
 using GCS.sGCS.test;
 using GCS.UI.Controllers;
@@ -17,10 +18,6 @@ namespace GCS.UI
 	/// </summary>
 	public class GrammarWindow : System.Windows.Forms.Form
 	{
-		private const string ALG_GCS = "GCS";
-		private const string ALG_SGCS = "sGCS";
-		private const string ALG_FGCS = "fGCS";
-
 		private System.Windows.Forms.ComboBox cmbAlgorithm;
 		private System.Windows.Forms.Button btnLoadSet;
 		private System.Windows.Forms.Button btnLoadGenRGenS;
@@ -87,7 +84,7 @@ namespace GCS.UI
 			// cmbAlgorithm
 			// 
 			this.cmbAlgorithm.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
-			this.cmbAlgorithm.Items.AddRange(new object[] { ALG_GCS, ALG_SGCS, ALG_FGCS });
+			this.cmbAlgorithm.Items.AddRange(new object[] { LineCommandController.ALG_GCS, LineCommandController.ALG_SGCS, LineCommandController.ALG_FGCS });
 			this.cmbAlgorithm.Location = new System.Drawing.Point(8, 8);
 			this.cmbAlgorithm.Name = "cmbAlgorithm";
 			this.cmbAlgorithm.Size = new System.Drawing.Size(150, 21);
@@ -316,10 +313,10 @@ namespace GCS.UI
 				global::GCS.GCS.GCSBase learner;
 				switch ((string)cmbAlgorithm.SelectedItem)
 				{
-					case ALG_SGCS:
+					case LineCommandController.ALG_SGCS:
 						learner = new sGCS.sGCS(settings);
 						break;
-					case ALG_FGCS:
+					case LineCommandController.ALG_FGCS:
 						learner = new fGCS.FGCS(settings);
 						break;
 					default:
