@@ -55,7 +55,7 @@ namespace GMap.NET
         public bool IsEmpty { get { return WidthLng == 0 && HeightLat == 0; } }
     }
 
-    public enum AccessMode { ServerOnly, ServerAndCache, CacheOnly }
+    public enum AccessMode { ServerAndCache, CacheOnly }
 
     /// <summary>
     /// The map manager: access mode, cache switches and the cache of tile numbers
@@ -157,8 +157,6 @@ namespace GMap.NET.WindowsPresentation
             Points = new List<PointLatLng>(points);
             Polyline line = new Polyline { Stroke = stroke, StrokeThickness = thickness, StrokeLineJoin = join,
                 StrokeStartLineCap = startCap, StrokeEndLineCap = endCap, Opacity = opacity, IsHitTestVisible = hitTestVisible };
-            if (dashed)
-                line.StrokeDashArray = new DoubleCollection { 2, 2 };
             Shape = line;
         }
     }

@@ -46,11 +46,12 @@ namespace Irrlicht
 		}
 
 		/// <summary>
-		/// False once the window is closed or CloseDevice ran.
+		/// False once the window is closed or gone, or CloseDevice ran. Under Mono an exception
+		/// in an event handler destroys the forms without raising FormClosed.
 		/// </summary>
 		public bool Run()
 		{
-			return !myClosed;
+			return !myClosed && !myWindow.IsDisposed;
 		}
 
 		public void CloseDevice()
@@ -74,11 +75,6 @@ namespace Irrlicht.Core
 			X = x;
 			Y = y;
 			Z = z;
-		}
-
-		public override string ToString()
-		{
-			return "(" + X + ", " + Y + ", " + Z + ")";
 		}
 	}
 }

@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 
 namespace LuaInterface
 {
-	public class Lua : IDisposable
+	public class Lua
 	{
 		private readonly NLua.Lua myLua = new NLua.Lua();
 
@@ -36,11 +36,6 @@ namespace LuaInterface
 		public object[] DoFile(string fileName)
 		{
 			return myLua.DoFile(fileName);
-		}
-
-		public void Dispose()
-		{
-			myLua.Dispose();
 		}
 
 		private void Open(string name, KeraLua.LuaFunction opener)

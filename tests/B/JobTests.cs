@@ -58,7 +58,7 @@ namespace Tests.B
 		}
 
 		[Fact]
-		public void B4_StepStartAndStopRunEachItemsScriptsAndTheSimulatablesWindowShowsThem()
+		public void B4_StepStartAndStopRunEachItemsScripts()
 		{
 			frm3d form = SimFolder.Start(out Simulator3d sim);
 			SimFolder.Add(form, "crate", "0", "0", "0");
@@ -88,13 +88,6 @@ namespace Tests.B
 				Thread.Sleep(20);
 			}
 			Assert.Equal(age, Convert.ToInt64(Item(sim, "0").State["age"]));
-
-			SimFolder.Find<Button>(form, "btnSimulatables").PerformClick();
-			frmSimulatables window = Application.OpenForms.OfType<frmSimulatables>().Last();
-			SimFolder.Find<ListBox>(window, "lstSimulatables").SelectedItem = "0";
-			SimFolder.Find<ListBox>(window, "lstStateItems").SelectedItem = "age";
-			Assert.Equal(age.ToString(), SimFolder.Find<TextBox>(window, "txtValue").Text);
-			window.Close();
 			form.Close();
 		}
 

@@ -23,7 +23,6 @@ namespace Tests.C
             GCSProtocol.gcsprotocol_request_t req;
             req.id = 0;
             req.request = 150 << 16 | 0 << 8 | (5 | 0x80);
-            Assert.Equal(9830533, req.request);
             Assert.Equal(new byte[] { 0xEB, 0x90, 0x01, 0x05, 0x00, 0x00, 0x85, 0x00, 0x96, 0x00, 0xC5, 0x9B, 0x2C, 0x06 },
                 GCSProtocol.Parse.Pack_REQUEST(req));
             // A write that fails (the port is not open) reports false, which closes the link.

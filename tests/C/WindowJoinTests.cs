@@ -30,7 +30,9 @@ namespace Tests.C
             object recipient = new object();
             HashSet<string> sent = new HashSet<string>();
             foreach (string token in tokens)
-                Messenger.Default.Register<object>(recipient, token, m => sent.Add(token), true);
+                // As MainWindow registers: the message type must be object itself. The closure is kept
+                // alive, where MainWindow's handlers live as long as the window.
+                Messenger.Default.Register<object>(recipient, token, m => sent.Add(token), keepTargetAlive: true);
 
             object[] viewModels = { new MainWindowViewModel(), new WPModifyViewModel(), new MappingViewModel(), new Update_FrequenceViewModel(),
                 new SendWPTProgressViewModel(), new ExecuteCommandNowViewModel(), new CommonViewModel() };
