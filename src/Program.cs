@@ -24,6 +24,8 @@ namespace GCS
 			else
 			{
 				new LineCommandController().runSimulationFromLine(args);
+				// Mono may otherwise wait at exit after the generator's task has finished.
+				Environment.Exit(0);
 			}
 
 		}

@@ -1,6 +1,7 @@
 using GCS.GCSBase;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace GCS.GCSBase
 {
@@ -23,7 +24,10 @@ namespace GCS.GCSBase
             // any rule refers to it.
             using (StreamWriter outputFile = new StreamWriter(filename))
             {
-                foreach(Symbol symbol in mGcs.getGrammar().Symbols)
+                // Covering and mutation may bring back a nonterminal that correctGrammar took out
+                // of Symbols, so the symbols the rules use are written too.
+                Grammar grammar = mGcs.getGrammar();
+                foreach(Symbol symbol in grammar.Symbols.Union(grammar.Rules.SelectMany(rule => new[] { rule.Left, rule.Right1, rule.Right2 })).Where(symbol => symbol != null))
                 {
                     outputFile.WriteLine(symbol.Value);
                 }

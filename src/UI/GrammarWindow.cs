@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -407,7 +408,10 @@ namespace GCS.UI
 			GCSController controller = getController();
 			global::GCS.GCS.GCSBase learner = controller.getGCS();
 			learner.setTestData(learningSet);
-			if (learner.getGrammar().Rules.Count == 0)
+			// A grammar is learned on while its terminals cover the set; otherwise, as on the
+			// command line, the terminals come from the data.
+			Grammar grammar = learner.getGrammar();
+			if (grammar.Rules.Count == 0 || learningSet.getTestData().Exists(example => example.Sequence.Any(c => Symbol.findSymbolByString(grammar.TerminalSymbols, c) == null)))
 			{
 				learner.getGrammar().clearGrammar();
 				learner.getGrammar().generateTerminalSymbolsFromDataSet(learningSet);
@@ -440,14 +444,6 @@ namespace GCS.UI
 			worker = null;
 			learned = true;
 			controller.grammarModified();
-		}
-
-		/// <summary>
-		/// True while learning or the ROC sweep runs.
-		/// </summary>
-		public bool IsBusy
-		{
-			get { return worker != null; }
 		}
 
 		private void learner_onStepEnded(int step, int stepNumber)
@@ -563,9 +559,13 @@ namespace GCS.UI
 				rocTest.saveROCFile();
 				BeginInvoke(new Action(() =>
 				{
+					// The window grows so that the curve's axes and labels can be read.
+					ClientSize = new System.Drawing.Size(1244, 656);
+					picROC.SetBounds(596, 8, 640, 640);
 					picROC.Image = rocTest.getROCImage();
 					worker = null;
-					updateControls();
+					// The sweep learned anew, so the rules shown are those of its last run.
+					controller.grammarModified();
 					lblStatus.Text = "ROC test: best threshold P=" + rocTest.getProbability();
 				}));
 			});

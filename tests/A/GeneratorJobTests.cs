@@ -134,21 +134,35 @@ namespace Tests.A
             Assert.False(File.Exists(Path.Combine(dir, LineCommandController.POSITIVE_MIN_FILENAME)));
         }
 
-        [Fact]
-        public void TimeoutEndsTheRun()
+        /// <summary>
+        /// GCS.exe run as a process; it must end by itself, with exit code 0.
+        /// </summary>
+        private static string Mono(string arguments)
         {
-            // Only five words of length 1 or 2 are outside the language, so the negative set never fills.
-            ProcessStartInfo info = new ProcessStartInfo("mono", "GCS.exe -gl \"" + AnBn + "\" \"" + dir + "\" -gn 100 1 2 -tout 1");
+            ProcessStartInfo info = new ProcessStartInfo("mono", "GCS.exe " + arguments);
             info.WorkingDirectory = RunFolder.Path;
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;
             using (Process process = Process.Start(info))
             {
-                string output = process.StandardOutput.ReadToEnd();
-                Assert.True(process.WaitForExit(30000));
-                Assert.Equal("timeout", output.Trim());
+                System.Threading.Tasks.Task<string> output = process.StandardOutput.ReadToEndAsync();
+                bool ended = process.WaitForExit(20000);
+                if (!ended)
+                    process.Kill();
+                Assert.True(ended, arguments);
                 Assert.Equal(0, process.ExitCode);
+                return output.Result;
             }
+        }
+
+        [Fact]
+        public void TheRunEndsByItselfAndATimeoutEndsIt()
+        {
+            // Mono could wait at exit after the generator's task had ended.
+            for (int run = 0; run < 15; run++)
+                Mono("-gl \"" + AnBn + "\" \"" + dir + "\" -gt -gn 5 1 6");
+            // Only five words of length 1 or 2 are outside the language, so the negative set never fills.
+            Assert.Equal("timeout", Mono("-gl \"" + AnBn + "\" \"" + dir + "\" -gn 100 1 2 -tout 1").Trim());
         }
     }
 }

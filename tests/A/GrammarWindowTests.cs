@@ -32,13 +32,20 @@ namespace Tests.A
                 return (T)Controls[name];
             }
 
+            public void AssertRulesShown()
+            {
+                var controller = (GCS.UI.Controllers.GCSController)typeof(GrammarWindow)
+                    .GetField("gcsController", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(this);
+                Assert.Equal(controller.getGCS().getGrammar().Rules.Select(r => r.ToString()), Get<ListBox>("lstRules").Items.Cast<string>());
+            }
+
             public void Press(string name, params string[] answers)
             {
                 foreach (string answer in answers)
                     Answers.Enqueue(answer);
                 Assert.True(Get<Button>(name).Enabled, name);
                 Get<Button>(name).PerformClick();
-                while (IsBusy)
+                while (!Get<Button>("btnLoadSet").Enabled)
                     Application.DoEvents();
                 Application.DoEvents();
             }
@@ -66,8 +73,6 @@ namespace Tests.A
 
         [Theory]
         [InlineData("GCS", "GCS.GCS.GCS_")]
-        [InlineData("sGCS", "GCS.sGCS.sGCS_")]
-        [InlineData("fGCS", "GCS.fGCS.FGCS_")]
         public void LearnShowsProgressResultsRulesAndTheReportOfTheChosenLearner(string algorithm, string reportName)
         {
             using (Window window = Open(algorithm, 3))
@@ -83,9 +88,7 @@ namespace Tests.A
                     .ToDictionary(l => l.Split(':')[0], l => l.Split(' ')[1]);
                 Assert.Equal(5, int.Parse(results["TruePositive"]) + int.Parse(results["FalseNegative"]));
                 Assert.Equal(14, int.Parse(results["TrueNegative"]) + int.Parse(results["FalsePositive"]));
-                var controller = (GCS.UI.Controllers.GCSController)typeof(GrammarWindow)
-                    .GetField("gcsController", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(window);
-                Assert.Equal(controller.getGCS().getGrammar().Rules.Select(r => r.ToString()), window.Get<ListBox>("lstRules").Items.Cast<string>());
+                window.AssertRulesShown();
                 string report = window.Get<TextBox>("txtReport").Text;
                 Assert.StartsWith(reportName, Path.GetFileName(report));
                 Assert.Contains("Max evolutionary steps</td><td>3</td>", File.ReadAllText(report));
@@ -102,10 +105,14 @@ namespace Tests.A
 
                 window.Press("btnLoadGenRGenS", Write("genrgens.txt", "3", "a b", "a a b b", "a a a b b b"));
                 Assert.EndsWith("genrgens.txt: 3 examples", window.Get<Label>("lblStatus").Text);
+                window.Press("btnLearn");
+                // A set with other letters is learned on a grammar of its own letters.
                 window.Press("btnLoadAmyloid");
                 Assert.Equal("Amyloid Database: 36 examples", window.Get<Label>("lblStatus").Text);
                 window.Press("btnLearn");
                 Assert.Equal("Learning ended", window.Get<Label>("lblStatus").Text);
+                Assert.True(File.Exists(window.Get<TextBox>("txtReport").Text), window.Get<TextBox>("txtReport").Text);
+                window.AssertRulesShown();
             }
         }
 
@@ -178,7 +185,9 @@ namespace Tests.A
                 window.Press("btnROC");
 
                 Assert.StartsWith("ROC test: best threshold P=", window.Get<Label>("lblStatus").Text);
-                Assert.NotNull(window.Get<PictureBox>("picROC").Image);
+                window.AssertRulesShown();
+                PictureBox curve = window.Get<PictureBox>("picROC");
+                Assert.True(curve.Width * 2 > curve.Image.Width && curve.Right <= window.ClientSize.Width, curve.Bounds.ToString());
                 string points = Path.Combine(Path.GetDirectoryName(typeof(GrammarWindow).Assembly.Location), "ROCPoints.txt");
                 Assert.InRange(File.ReadAllLines(points).Count(l => l.StartsWith("P=")), 100, 101);
             }

@@ -86,15 +86,28 @@ namespace Tests.A
         public void CorrectionKeepsTheGrammarThatDerivesFromTheStartAndDropsTheRest()
         {
             Settings settings = new Settings();
-            Grammar grammar = Build(new Grammar(settings), "$ACDEFGHa");
+            global::GCS.GCS.GCS learner = new global::GCS.GCS.GCS(settings);
+            Grammar grammar = Build(learner.getGrammar(), "$ACDEFGHa");
             foreach (string rule in new[] { "$->CD", "C->AA", "D->AA", "A->a", "E->AA", "F->GH" })
                 grammar.AddRule(R(grammar, rule));
+            Symbol e = grammar.Symbols.Single(s => s.Value == 'E');
 
             grammar.correctGrammar();
 
             Assert.Equal(new[] { "$->CD", "A->a", "C->AA", "D->AA" }, grammar.Rules.Select(r => r.ToString()).OrderBy(r => r, StringComparer.Ordinal));
             Assert.Equal("$ACDa", string.Concat(grammar.Symbols.Select(s => s.Value)));
             Assert.True(new CYK(settings).CYKResult("aaaa", grammar, false).MParsed);
+
+            // Covering and mutation still draw E, which correction took out of Symbols; a saved
+            // grammar lists it and loads back.
+            Rule back = R(grammar, "D->AA");
+            back.Left = e;
+            grammar.AddRule(back);
+            string file = System.IO.Path.GetTempFileName();
+            new GCSSaveManager(learner).saveToFile(file);
+            global::GCS.GCS.GCS loaded = new global::GCS.GCS.GCS(new Settings());
+            new GCSSaveManager(loaded).loadFromFile(file);
+            Assert.Equal(grammar.Rules.Select(r => r.saveToFileString()).OrderBy(r => r), loaded.getGrammar().Rules.Select(r => r.saveToFileString()).OrderBy(r => r));
         }
 
         [Fact]
