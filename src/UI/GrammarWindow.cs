@@ -413,8 +413,8 @@ namespace GCS.UI
 			Grammar grammar = learner.getGrammar();
 			if (grammar.Rules.Count == 0 || learningSet.getTestData().Exists(example => example.Sequence.Any(c => Symbol.findSymbolByString(grammar.TerminalSymbols, c) == null)))
 			{
-				learner.getGrammar().clearGrammar();
-				learner.getGrammar().generateTerminalSymbolsFromDataSet(learningSet);
+				grammar.clearGrammar();
+				grammar.generateTerminalSymbolsFromDataSet(learningSet);
 				learner.resetGrammar();
 			}
 			prgLearning.Value = 0;
