@@ -73,9 +73,9 @@ namespace GCS.Models
                     track_node t_node = new track_node();
                     XmlElement n_node = (XmlElement)Node;
                     XmlNodeList l_childNode = n_node.ChildNodes;
-                    // For the view record, ID gets the zoom text parsed as an integer, Lng and Lat
-                    // the map centre, and Heading the provider code.
-                    t_node.ID = System.Convert.ToInt32(l_childNode.Item(0).InnerText);
+                    // For the view record, ID gets the zoom rounded to the nearest level, Lng and
+                    // Lat the map centre, and Heading the provider code.
+                    t_node.ID = System.Convert.ToInt32(System.Convert.ToDouble(l_childNode.Item(0).InnerText));
                     t_node.Lng = System.Convert.ToDouble(l_childNode.Item(1).InnerText);
                     t_node.Lat = System.Convert.ToDouble(l_childNode.Item(2).InnerText);
                     // Turns the provider label back into a code. The labels for 0 and 1 map back

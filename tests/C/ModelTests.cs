@@ -21,6 +21,9 @@ namespace Tests.C
                 new object[] { back[1].ID, back[1].Lng, back[1].Lat, back[1].Heading, back[1].Altitude, back[1].Roll, back[1].Pitch, back[1].time });
             // The view record: zoom in ID, centre, provider code in Heading.
             Assert.Equal(new object[] { 14, 118.5, 32.5, 1.0 }, new object[] { back[2].ID, back[2].Lng, back[2].Lat, back[2].Heading });
+            // A fractional zoom loads back as the nearest level, with the whole track.
+            back = PathFly.LoadTrack(PathFly.SaveTrack(track, 118.5, 32.5, 13.6, 1));
+            Assert.Equal(new object[] { 3, 14, 118.71 }, new object[] { back.Count, back[2].ID, back[1].Lng });
         }
 
         [Theory]
