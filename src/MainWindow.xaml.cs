@@ -211,7 +211,7 @@ namespace GCS
         /// <summary>
         /// Choose what Send_Request puts in the request word. Task_Type 0 packs the polling
         /// settings, and 1 sends Task_CMD as is. EmergencyPointSetup sets 1, and
-        /// Close_Download_State sets it back to 0.
+        /// Close_Download_State and the end of each command burst set it back to 0.
         /// </summary>
         int Task_Type = 0;
         int Task_CMD = -1;
@@ -2658,8 +2658,12 @@ namespace GCS
 
                     }
 
-                    recBuffer.AddRange(rebuf);
-                    recQueue.Enqueue(rebuf);
+                    // Shared with the parser thread, which clears the queue once it has unpacked.
+                    lock (recBuffer)
+                    {
+                        recBuffer.AddRange(rebuf);
+                        recQueue.Enqueue(rebuf);
+                    }
                     canParse = true;
                 }
             }
@@ -2762,7 +2766,11 @@ namespace GCS
                 
                     if (canParse)
                     {
-                        GCSProtocol.Unpack(recBuffer, ref res);
+                        lock (recBuffer)
+                        {
+                            GCSProtocol.Unpack(recBuffer, ref res);
+                            recQueue.Clear();
+                        }
 
                         //WPT上传成功判断和处理
                         if (GCSProtocol.hasRecv_WPT && GCSProtocol.WPT_Check)
@@ -2835,7 +2843,6 @@ namespace GCS
                         if (UpdateRequest_ConfirmChange_Flag)
                         {
                             UpdateRequest_ConfirmChange_Flag = false;
-                            Close_Download_State_Flag = false;
                             send_Request_Flag = true;
                             tmr_SendRequest.Start();
                         }
@@ -2872,8 +2879,9 @@ namespace GCS
         /// parser and marker loops and reception are paused, and Close_Download_State_Flag goes
         /// false. tmr_SendRequest fires after 5 ms and then every 50 ms, once Send_Request applies
         /// SendRequest_Frequence 50, giving about twenty requests. A 1000 ms timer then stops
-        /// polling, restores the frequency and frame count from ufViewModel, resumes everything and
-        /// raises Close_Download_State_Flag.
+        /// polling, sets Task_Type back to 0 so later polls request state, restores the frequency
+        /// and frame count from ufViewModel, resumes everything and raises
+        /// Close_Download_State_Flag.
         /// </summary>
         void Send_Emergency_CMD()
         {
@@ -2903,6 +2911,7 @@ namespace GCS
                 tmr.Stop();
                 send_Request_Flag = false;
                 tmr_SendRequest.Stop();
+                Task_Type = 0;
                 //执行完毕后恢复设置并重新打开前面线程
                 Close_Download_State_Flag = true;
                 mwvm.SendRequest_Frequence = ufViewModel.SendRequest_Frequence;
