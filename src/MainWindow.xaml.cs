@@ -1320,7 +1320,7 @@ namespace GCS
         /// Reads a track file, restores the map view stored in its last node, then rebuilds the
         /// replay arrays without that node. The last node's ID holds the zoom and its Heading the
         /// provider code; for example, ID 14 with Heading 1 reopens Bing at zoom 14. A file that
-        /// fails to load as XML is reported, and the previous l_track is kept.
+        /// fails to load is reported, and the previous l_track and view are kept, as on cancel.
         /// </summary>
         private void LoadTrack(object obj)
         {
@@ -1339,16 +1339,18 @@ namespace GCS
                 {
                     xmlDoct.Load(dlg.FileName);
 
-                    l_track.Clear();
                     l_track = PathFly.LoadTrack(xmlDoct); 
                 }
                 catch (Exception ex)
                 {
                     MessageBox.Show(dlg.FileName + "  " + ex.Message);
+                    return;
                 }
 
                 
             }
+            else
+                return;
 
             //地图移动到轨迹最后到的那个地方
             l_path.Clear();
@@ -1404,8 +1406,8 @@ namespace GCS
         /// <summary>
         /// Exports the route with the emergency point in front, passing the current center, zoom
         /// and provider code to GCSProtocol.WPT.ExprotWPT. ImportWPT reads that view back from the
-        /// last entry. current_wpt keeps the emergency point at its head until the next rebuild
-        /// from the editable list.
+        /// last entry. The emergency point is taken off current_wpt again once the document is
+        /// built, so an upload counts only the waypoints.
         /// </summary>
         private void ExportWPT(object obj)
         {
@@ -1434,6 +1436,7 @@ namespace GCS
 
             current_wpt.AddFirst(emergencyPoint);
             xmlDoct = GCSProtocol.WPT.ExprotWPT(current_wpt, MainMap.Position.Lng, MainMap.Position.Lat, MainMap.Zoom, MapToExport__Flag);
+            current_wpt.Remove(emergencyPoint);
 
 
             
@@ -1453,7 +1456,8 @@ namespace GCS
         /// waypoints, then a view record. In the view record, Lat and Lng are the center, Altitude
         /// is the zoom, and Act is the provider code: 0 Google, 1 Bing, 2 AMap, anything else
         /// Google. The emergency marker is rebuilt from the first entry, both records are stripped,
-        /// and the remaining waypoints become both the committed and the editable list.
+        /// and the remaining waypoints become both the committed and the editable list. Cancelling
+        /// the dialog, or a file that fails to load, leaves the route and view as they were.
         /// </summary>
         private void ImportWPT(object obj)
         {
@@ -1472,17 +1476,19 @@ namespace GCS
                 try
                 {
                     xmlDoct.Load(dlg.FileName);
-                    current_wpt.Clear();
 
                     current_wpt = GCSProtocol.WPT.ImportWPT(xmlDoct);
                 }
                 catch (Exception ex)
                 {
                     MessageBox.Show(dlg.FileName + "  " + ex.Message);
+                    return;
                 }
 
                
             }
+            else
+                return;
 
             
             //地图移动到航路点的地方
@@ -2047,11 +2053,6 @@ namespace GCS
                     MainMap_MosueDoubleClick_Flag = true;
                 }
 
-                if (hasCurrentMarker)
-                    MainMap.Markers.Add(CurrentMarker);
-                if(hasTrackMarker)
-                    MainMap.Markers.Add(track_Route);
-
                 WPModify(null);
             }
         }
@@ -2307,7 +2308,8 @@ namespace GCS
                     {
                         MainMapMarkersClear();
 
-                        EmergencyMarker.Shape = new CustomMarker.EmergencyPointMarker(this, EmergencyMarker, "custom position marker", false);
+                        if (EmergencyMarker != null)
+                            EmergencyMarker.Shape = new CustomMarker.EmergencyPointMarker(this, EmergencyMarker, "custom position marker", false);
                         emergencyPoint.ID = 0;
                         emergencyPoint.Lat = wpModifyViewModel.EmergencyPoint_Lat;
                         emergencyPoint.Lng = wpModifyViewModel.EmergencyPoint_Lng;
@@ -2535,8 +2537,9 @@ namespace GCS
                                 track_array.Add(currentMarkerPosition);
                                 track_heading_array.Add(cm.Heading);
                                 PathFly.track_node track_node = new PathFly.track_node();
-                                track_node.Lat = mwvm.MapLat;
-                                track_node.Lng = mwvm.MapLng;
+                                track_node.Lat = currentMarkerPosition.Lat;
+                                track_node.Lng = currentMarkerPosition.Lng;
+                                track_node.Altitude = mwvm.OSDAltitude;
                                 track_node.Pitch = mwvm.OSDPitch;
                                 track_node.Roll = mwvm.OSDRoll;
                                 track_node.Heading = cm.Heading;
@@ -2776,12 +2779,14 @@ namespace GCS
                         if (GCSProtocol.hasRecv_WPT && GCSProtocol.WPT_Check)
                         {
                             // A confirmation decoded by the parser ends the upload as a success
-                            // directly, independent of the echo check in DataReceivedHandler, and
-                            // restarts polling.
+                            // directly, independent of the echo check in DataReceivedHandler, takes
+                            // the emergency point off current_wpt as that check does, and restarts
+                            // polling.
                             tmr_SendWPTTimeout.Stop();
                             barViewModel.CurrentSizeToSendWPT = barViewModel.MaxSizeToSendWPT;
                             barViewModel.TheStateOfSendWPT = langRd["UIText_WPTUpload Success"].ToString();
                             RecvWPT_Flag = false;
+                            current_wpt.Remove(emergencyPoint);
                             GCSProtocol.hasRecv_WPT = false;
                             GCSProtocol.WPT_Check = false;
                             send_Request_Flag = true;
