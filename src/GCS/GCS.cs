@@ -51,10 +51,9 @@ namespace GCS.GCS
                 else if (symbols.Count == 2)
                     newRule = new Rule(rule.getLeftSymbol(), symbols[0], symbols[1]);
 
-                // The first rule of unsupported length ends the whole import, so rules after it
-                // are never added.
+                // A rule of unsupported length is skipped; the rules after it are still added.
                 if (newRule == null)
-                    return;
+                    continue;
 
                 getGrammar().AddRule(newRule);
             }

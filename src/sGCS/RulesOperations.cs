@@ -14,17 +14,19 @@ namespace GCS.sGCS
     {
         /// <summary>
         /// Rescales every rule with this left-hand symbol so their probabilities sum to 1, e.g. 0.2
-        /// and 0.6 become 0.25 and 0.75. If no rule has this left symbol, the second loop does
-        /// nothing.
+        /// and 0.6 become 0.25 and 0.75; rules whose probabilities are all zero share 1 equally. If
+        /// no rule has this left symbol, the second loop does nothing.
         /// </summary>
         public static void NormalizeRules(sGCSGrammar grammar, Symbol left)
         {
             double fitnessSum = 0;
+            int count = 0;
             foreach (sRule rule in grammar.Rules)
             {
                 if (rule.Left == left)
                 {
                     fitnessSum += rule.Probability;
+                    count++;
                 }
             }
 
@@ -32,7 +34,7 @@ namespace GCS.sGCS
             {
                 if (rule.Left == left)
                 {
-                    rule.Probability = rule.Probability / fitnessSum;
+                    rule.Probability = fitnessSum > 0 ? rule.Probability / fitnessSum : 1.0 / count;
                 }
             }
         }
@@ -62,7 +64,7 @@ namespace GCS.sGCS
 
         /// <summary>
         /// Turns fitness into probability in two stages: first a share of the total fitness over
-        /// all rules, then renormalized within each left-hand symbol.
+        /// all rules (0 when every fitness is 0), then renormalized within each left-hand symbol.
         /// </summary>
         public static void EstimateProbability(sGCSGrammar grammar)
         {
@@ -75,7 +77,7 @@ namespace GCS.sGCS
 
             foreach (sRule well in grammar.Rules)
             {
-                well.Probability = well.Fitness / fitnessSum;
+                well.Probability = fitnessSum > 0 ? well.Fitness / fitnessSum : 0;
             }
 
             // Without this pass the probabilities would sum to 1 over the whole grammar rather

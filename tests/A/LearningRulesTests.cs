@@ -7,6 +7,7 @@ using GCS.fGCS.SNorms;
 using GCS.fGCS.TNorms;
 using GCS.GCSBase;
 using GCS.GCSBase.CYK;
+using GCS.Generator;
 using GCS.InputData;
 using GCS.Visualisation;
 using Xunit;
@@ -135,6 +136,39 @@ namespace Tests.A
             Assert.True(learner.handleLockIfOccured(steps[0], steps[2]));
             Assert.DoesNotContain(grammar.Rules, r => r.ToString() == "$->BA");
             Assert.Equal(new[] { "$->BA" }, steps[2].Removed.Where(r => r.SelectiveDeLockRemoved).Select(r => r.Rule.ToString()));
+        }
+
+        [Fact]
+        public void AGeneratedGrammarKeepsEveryRuleOfOneOrTwoSymbols()
+        {
+            Settings settings = new Settings();
+            Grammar grammar = new global::GCS.GCS.GCS(settings, RedevLanguageGrammarGenerator.parseStringToCfg("$*AAB#$*AB#A*a#B*b")).getGrammar();
+
+            Assert.Equal(new[] { "$->AB", "A->a", "B->b" }, grammar.Rules.Select(r => r.ToString()).OrderBy(r => r, StringComparer.Ordinal));
+            Assert.True(new CYK(settings).CYKResult("ab", grammar, false).MParsed);
+        }
+
+        [Fact]
+        public void StochasticRulesOfEachLeftSymbolKeepSummingToOneWhenTheirFitnessIsZero()
+        {
+            global::GCS.sGCS.sGCS learner = new global::GCS.sGCS.sGCS(new Settings { nonUsedRuleFitness = 0 });
+            Grammar grammar = Build(learner.getGrammar(), "$ABCab");
+            Func<char, Symbol> s = grammar.charToSymbol;
+            sRule[] rules = { new sRule(s('$'), s('A'), s('A'), 0.7), new sRule(s('$'), s('A'), s('B'), 0.3),
+                new sRule(s('A'), s('a'), 1), new sRule(s('B'), s('b'), 1), new sRule(s('C'), s('A'), s('B'), 1) };
+            Build(grammar, "", rules);
+            Func<double[]> probabilities = () => rules.Select(r => r.Probability).ToArray();
+
+            // Nothing parsed yet: every fitness is 0.
+            learner.refreshRulesParams();
+            Assert.Equal(new[] { 0.5, 0.5, 1, 1, 1 }, probabilities());
+
+            // "ab" uses $->AB, A->a and B->b; $->AA and C->AB, C's only rule, keep fitness 0.
+            LocalMergedTestData data = new LocalMergedTestData();
+            data.getTestData().Add(new TestExample("ab", true));
+            learner.setTestData(data);
+            learner.benchmarkRun();
+            Assert.Equal(new[] { 0.0, 1, 1, 1, 1 }, probabilities());
         }
 
         // "aa" has two derivations: $->AA (0.6 * 0.5 * 0.5) and $->AB (0.3 * 0.5 * 0.4).
