@@ -23,9 +23,9 @@ namespace GCS
 			}
 			else
 			{
-				new LineCommandController().runSimulationFromLine(args);
+				bool ran = new LineCommandController().runSimulationFromLine(args);
 				// Mono may otherwise wait at exit after the generator's task has finished.
-				Environment.Exit(0);
+				Environment.Exit(ran ? 0 : 1);
 			}
 
 		}

@@ -125,6 +125,8 @@ namespace GCS.General
             // All commands are applied before runSim, so the order of flags on the line does not
             // matter, except that repeated -i flags add up and -p with a duplicate key throws.
             List<LineCommand> commands = getCommandsFromArgs(args);
+            if (commands == null)
+                return false;
             foreach (LineCommand command in commands)
                 dispatchCommand(command);
             runSim();
@@ -331,7 +333,8 @@ namespace GCS.General
 
         private void handleParameter(List<string> paramsContainer)
         {
-            if (paramsContainer == null || paramsContainer.Count < 2)
+            // A name that is no field of the settings is skipped like a -p without a value.
+            if (paramsContainer == null || paramsContainer.Count < 2 || typeof(Settings).GetField(paramsContainer[0]) == null)
                 return;
             // Dictionary.Add throws on a repeated key, so each -p name may appear only once.
             settingsParams.Add(paramsContainer[0],paramsContainer[1]);
@@ -558,8 +561,8 @@ namespace GCS.General
                 this.gcsController = new GCSController(simulator);
                 this.gcsController.OnChanged += new ChangedEventHandler(this.refresh);
                 this.refresh(gcsController);
-                // Each -p name must be a public field of the settings object; the text is
-                // converted to the field's type, and an unknown name leaves fi null.
+                // Each -p name is a public field of the settings object (handleParameter skipped
+                // any other); the text is converted to the field's type.
                 foreach (String key in settingsParams.Keys)
                 {
                     FieldInfo fi = gcsController.getSettings().GetType().GetField(key);

@@ -48,5 +48,21 @@ namespace Tests.A
             new GCSSaveManager(learner).loadFromFile(row[14]);
             Assert.Equal(savedRules.OrderBy(r => r), learner.getGrammar().Rules.Select(r => r.saveToFileString()).OrderBy(r => r));
         }
+
+        /// <summary>
+        /// A1: a line that does not open with a flag runs nothing; a -p naming no settings field is
+        /// skipped like a -p without a value.
+        /// </summary>
+        [Fact]
+        public void ALineWithoutALeadingFlagRunsNothingAndAnUnknownParameterIsSkipped()
+        {
+            string output = RunFolder.NewTempFolder();
+            Assert.False(new LineCommandController().runSimulationFromLine(new[] { AbbadingoFormatDBLoader.TOY, "-o", output }));
+            Assert.Empty(Directory.GetFileSystemEntries(output));
+
+            Assert.True(new LineCommandController().runSimulationFromLine(new[] {
+                "-i", AbbadingoFormatDBLoader.TOY, "-o", output, "-p", "maxEvolutionarySteps", "1", "-p", "maxEvolutionStep", "1" }));
+            Assert.Equal("maxEvolutionarySteps=1", File.ReadAllLines(Path.Combine(output, "resuls.csv"))[1].Split(';')[2]);
+        }
     }
 }
