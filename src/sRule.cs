@@ -5,8 +5,9 @@ using GCS.UI;
 namespace GCS
 {
     /// <summary>
-    /// Rule with a probability; it is not marked Serializable, unlike Rule.
+    /// Rule with a probability.
     /// </summary>
+    [Serializable]
     public class sRule : Rule, ICloneable
     {
         private double probability;

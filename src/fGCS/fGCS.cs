@@ -78,6 +78,7 @@ namespace GCS.fGCS
     /// Rule with a membership in place of a separate fitness; Fitness reads and writes the same
     /// field.
     /// </summary>
+    [Serializable]
     public class fRule : Rule, ICloneable
     {
         private double membership;
