@@ -43,7 +43,7 @@ namespace GCS.GCSBase
             string line = null;
             List<Symbol> symbols = new List<Symbol>();
             
-            StreamReader file = new StreamReader(filename);
+            using StreamReader file = new StreamReader(filename);
             while ((line = file.ReadLine()) != null)
             {
                 // The first line containing "->" ends the symbol section, and reading continues

@@ -99,7 +99,7 @@ namespace GCS.GCSBase
         public static Settings loadFromXml(String filename)
         {
             XmlSerializer x = new XmlSerializer(typeof(Settings));
-            TextReader reader = new StreamReader(filename);
+            using TextReader reader = new StreamReader(filename);
             // DTD processing and external resolution are disabled while reading the settings file.
             XmlReader xmlReader = XmlReader.Create(reader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null });
             Settings r = (Settings)x.Deserialize(xmlReader);

@@ -31,7 +31,7 @@ namespace GCS.InputData
 
         public AbbadingoFormatDBLoader(String filename)
         {
-            System.IO.StreamReader reader = new
+            using System.IO.StreamReader reader = new
                      System.IO.StreamReader(System.IO.File.OpenRead(filename));
 
             inputData = new List<TestExample>();

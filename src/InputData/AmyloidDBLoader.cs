@@ -36,7 +36,7 @@ namespace GCS.InputData
 
         public AmyloidDBLoader()
         {
-            System.IO.StreamReader reader = new
+            using System.IO.StreamReader reader = new
                     System.IO.StreamReader(System.IO.File.OpenRead(DATAPATH));
 
             inputData = new List<TestExample>();

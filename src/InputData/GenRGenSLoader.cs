@@ -27,7 +27,7 @@ namespace GCS.InputData
         public GenRGenSLoader(String filename)
         {
             myFilename = filename;
-            System.IO.StreamReader reader = new
+            using System.IO.StreamReader reader = new
                      System.IO.StreamReader(System.IO.File.OpenRead(myFilename));
 
             inputData = new List<TestExample>();

@@ -84,7 +84,7 @@ namespace GCS.ROC
             int hgt = HGT_MARGIN*2+SIZE_FACTOR*rangeY;
 
             Bitmap b = new Bitmap(wdt, hgt);
-            Graphics g = Graphics.FromImage(b);
+            using Graphics g = Graphics.FromImage(b);
 
             g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             g.InterpolationMode = InterpolationMode.HighQualityBicubic;
@@ -101,12 +101,13 @@ namespace GCS.ROC
             Brush br = new SolidBrush(Color.White);
             g.FillRectangle(br, 0, 0, wdt, hgt);
             
-            Pen p = new Pen(Color.Black,1);
+            using Pen p = new Pen(Color.Black,1);
             g.DrawLine(p, x1, y2, x2, y2);
             g.DrawLine(p, x1, y1, x1, y2);
 
+            br.Dispose();
             br = new SolidBrush(Color.Black);
-            Font f = new Font(FontFamily.GenericSansSerif, FONT_SIZE);
+            using Font f = new Font(FontFamily.GenericSansSerif, FONT_SIZE);
             int txt_wdt = TextRenderer.MeasureText(rangeX.ToString(), f).Width;
             g.DrawString(rangeX.ToString(), f, br, new PointF((float)(x2-0.5*txt_wdt), y2+TXT_OFFS));
             txt_wdt = TextRenderer.MeasureText("0", f).Width;
@@ -116,7 +117,7 @@ namespace GCS.ROC
             int txt_hgt = TextRenderer.MeasureText(rangeY.ToString(), f).Height;
             g.DrawString(rangeY.ToString(), f, br, new PointF(x1-txt_wdt-TXT_OFFS, (float)(y1-0.5*txt_hgt)));
 
-            Pen lp = new Pen(Color.Red, 1);
+            using Pen lp = new Pen(Color.Red, 1);
             // Points are joined in insertion order, not sorted by X, and a curve with fewer than
             // two points draws no segments.
             for (int i = 1; i <  points.Count; i++)
@@ -134,6 +135,7 @@ namespace GCS.ROC
                 g.DrawEllipse(lp, px2 - 2, py2 - 2, 4, 4);
             }
             g.Flush();
+            br.Dispose();
 
             return b;
         }

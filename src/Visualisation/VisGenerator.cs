@@ -978,7 +978,7 @@ namespace GCS.Visualisation
             parameters = addParametersTitle(parameters, "Genetic Algorithm params");
             parameters = addParametersSingle(parameters, "[f_ga] GA allowed ", obtainedResults.Settings.isGAAllowed.ToString());
             parameters = addParametersSingle(parameters, "[f_1_ga] First rule selection type", obtainedResults.Settings.firstRuleSelectionType.ToString());
-            parameters = addParametersSingle(parameters, "[f_1_ga] First rule selection type", obtainedResults.Settings.secondRuleSelectionType.ToString());
+            parameters = addParametersSingle(parameters, "[f_2_ga] Second rule selection type", obtainedResults.Settings.secondRuleSelectionType.ToString());
             parameters = addParametersSingle(parameters, "[p_k] Crossing probability", obtainedResults.Settings.crossingProbability.ToString());
             parameters = addParametersSingle(parameters, "[p_i] Inversion probability", obtainedResults.Settings.inverseProbability.ToString());
             parameters = addParametersSingle(parameters, "[p_m] Mutation probability", obtainedResults.Settings.mutationProbability.ToString());

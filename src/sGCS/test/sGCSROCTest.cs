@@ -102,7 +102,8 @@ namespace GCS.sGCS.test
                 }
             }
 
-            this.getROCImage().Save(bitmapPath);
+            using (Bitmap bitmap = this.getROCImage())
+                bitmap.Save(bitmapPath);
         }
     }
 
