@@ -1006,8 +1006,9 @@ namespace GCS.Generator
         }
 
         /// <summary>
-        /// The input format separates rules with '#' and sides with '*'. A piece is skipped unless
-        /// it splits into exactly two non-empty sides and its left side is a single character.
+        /// The input format separates rules with '#' and sides with '*'. White space around a piece
+        /// is ignored. A piece is skipped unless it splits into exactly two non-empty sides and its
+        /// left side is a single '$' or uppercase letter.
         /// </summary>
         public static GeneratorCFG parseStringToCfg(string stringyCfg)
         {
@@ -1019,9 +1020,9 @@ namespace GCS.Generator
             foreach (string s in rules)
             {
                 // Empty entries are dropped, so "A*" gives a single side and is skipped.
-                string[] sides = s.Split(new string[] { "*" }, StringSplitOptions.RemoveEmptyEntries);
+                string[] sides = s.Trim().Split(new string[] { "*" }, StringSplitOptions.RemoveEmptyEntries);
                 if (sides.Length != 2) continue;
-                if (sides[0].Length != 1) continue;
+                if (sides[0].Length != 1 || !(sides[0][0] == '$' || Char.IsUpper(sides[0][0]))) continue;
                 leftSides.Add(sides[0][0]);
                 rightSides.Add(sides[1]);
             }

@@ -898,9 +898,10 @@ namespace GCS.Generator
 
         /// <summary>
         /// Format: rules are separated by '#', and the left side is separated from the right by
-        /// '*', for example "$*aA#A*b". Entries whose left side is not exactly one character, or
-        /// that do not split into two parts, are skipped. '$' is the start symbol, lowercase
-        /// letters are terminals and uppercase letters are nonterminals.
+        /// '*', for example "$*aA#A*b". White space around an entry is ignored. Entries whose left
+        /// side is not exactly one '$' or uppercase letter, or that do not split into two parts,
+        /// are skipped. '$' is the start symbol, lowercase letters are terminals and uppercase
+        /// letters are nonterminals.
         /// </summary>
         public static GeneratorCFG parseStringToCfg(string stringyCfg)
         {
@@ -910,9 +911,9 @@ namespace GCS.Generator
             List<string> rightSides = new List<string>();
             foreach(string rule in rulesWithPiped)
             {
-                string[] leftAndRight = rule.Split(new string[] { "*" }, StringSplitOptions.RemoveEmptyEntries);
+                string[] leftAndRight = rule.Trim().Split(new string[] { "*" }, StringSplitOptions.RemoveEmptyEntries);
                 if (leftAndRight.Length != 2) continue;
-                if (leftAndRight[0].Length != 1) continue;
+                if (leftAndRight[0].Length != 1 || !(leftAndRight[0][0] == '$' || char.IsUpper(leftAndRight[0][0]))) continue;
                 leftSymbols.Add(leftAndRight[0][0]);
                 rightSides.Add(leftAndRight[1]);
             }

@@ -48,6 +48,10 @@ namespace Tests.A
             Assert.Same(cfg.startSymbol, cfg.rules[2].getRightSymbols()[0]);
             Assert.Equal("ab", string.Concat(cfg.terminalSymbols.Select(symbol => symbol.Value).OrderBy(c => c)));
             Assert.Equal("$B", string.Concat(cfg.nonTerminalSymbols.Select(symbol => symbol.Value).OrderBy(c => c)));
+            // White space around a rule is read past; a terminal on the left is skipped like other malformed rules.
+            cfg = parseStringToCfg("$*aB# B*b#b*a#B*$b\n");
+            Assert.Equal(new[] { "$ → aB", "B → b", "B → $b" }, cfg.rules.Select(rule => rule.printRule()));
+            Assert.Equal("ab", string.Concat(cfg.terminalSymbols.Select(symbol => symbol.Value).OrderBy(c => c)));
         }
 
         [Theory]
