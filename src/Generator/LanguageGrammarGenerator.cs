@@ -576,7 +576,7 @@ namespace GCS.Generator
             GeneratorRule newRule = new IterationRule(left, terminal, nonterminal);
             // If the rule is rejected, the caller does not decrement its budget, and it retries on
             // a later pass.
-            if (mCFG.rules.Contains(newRule))
+            if (mCFG.rules.Any(rule => rule.Equals(newRule)))
                 return false;
                         
             mCFG.rules.Add(newRule);
@@ -609,7 +609,7 @@ namespace GCS.Generator
 
             
             GeneratorRule newRule = new BranchRule(left, right1, right2);
-            if (mCFG.rules.Contains(newRule))
+            if (mCFG.rules.Any(rule => rule.Equals(newRule)))
                 return false;
             mCFG.rules.Add(newRule);
             refreshState();
@@ -650,7 +650,7 @@ namespace GCS.Generator
             terminal1 = getTerminal();
             terminal2 = getTerminal();
             GeneratorRule newRule = new ParenthesisRule(left, terminal1, terminal2, rightList);
-            if (mCFG.rules.Contains(newRule))
+            if (mCFG.rules.Any(rule => rule.Equals(newRule)))
                 return false;
             mCFG.rules.Add(newRule);
             refreshState();
@@ -832,8 +832,11 @@ namespace GCS.Generator
         }
 
         /// <summary>
-        /// The symbol that is kept is chosen at random. Every rule that mentions the removed symbol
-        /// is copied and rewritten, and the originals are left untouched until all checks pass.
+        /// The symbol that is kept is chosen at random; a merge that would remove the start symbol
+        /// is rejected. Every rule that mentions the removed symbol is copied and rewritten, and
+        /// the originals are left untouched until all checks pass. A symbol drawn as both
+        /// candidates is unreachable or unproductive, so it is removed with every rule that
+        /// mentions it.
         /// </summary>
         private bool mergeTwoSymbols(GeneratorSymbol firstSymbol, GeneratorSymbol secondSymbol)
         {
@@ -848,6 +851,8 @@ namespace GCS.Generator
                 toRemove = secondSymbol;
                 toReplaceWith = firstSymbol;
             }
+            if (toRemove.Equals(mCFG.startSymbol))
+                return false;
             List<GeneratorRule> mergedRules = new List<GeneratorRule>();
             List<GeneratorRule> toRemoveRules = new List<GeneratorRule>();
             foreach (GeneratorRule rule in mCFG.rules)
@@ -890,7 +895,8 @@ namespace GCS.Generator
 
             // Rewritten rules are appended at the end, so rule order changes after every
             // successful merge.
-            mCFG.rules.AddRange(mergedRules);
+            if (!toRemove.Equals(toReplaceWith))
+                mCFG.rules.AddRange(mergedRules);
 
             // Terminals are never removed, even when a merge leaves one unused.
             mCFG.nonTerminalSymbols.Remove(toRemove);
