@@ -169,6 +169,7 @@ namespace GCS.Generator
 
         /// <summary>
         /// Determines the nullable symbols and adds the rules obtained by leaving nullable symbols out.
+        /// Empty rules are removed and none are added, so the empty word itself is no longer derived.
         /// </summary>
         private void applyDel()
         {
@@ -218,9 +219,10 @@ namespace GCS.Generator
                 newRules.UnionWith(removeSymbolAndReturn(nullables, rule));
             }
 
+            convertedToCNF.rules.RemoveAll(rule => rule.getRightSymbols().Count == 0);
             foreach (var rule in newRules)
             {
-                if (!convertedToCNF.rules.Contains(rule))
+                if (rule.getRightSymbols().Count > 0 && !convertedToCNF.rules.Contains(rule))
                     convertedToCNF.rules.Add(rule);
             }
         }
