@@ -210,7 +210,7 @@ namespace GCS.Generator
         private bool doAllExampleTreesContainRule(List<GeneratorSymbol> example, GeneratorRule rule)
         {
             SingleExampleEvaluation see = myGCS.parseSingleExampleDetailed(new global::GCS.InputData.TestExample(Utils.generatorSymbolsListToString(example), false));
-            if (!see.MParsed && see.RulesTable != null)
+            if (!see.MParsed || see.RulesTable == null)
             {
                 return false;
             }
