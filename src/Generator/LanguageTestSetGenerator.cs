@@ -551,7 +551,7 @@ namespace GCS.Generator
 
                 // No depth up to maxSteps gave enough words, so it falls back to the words found
                 // without a depth limit.
-                if (minimalSteps > maxSteps) {
+                if (wordsForSymbolFinal.Count < MIN_WORDS_FOUND) {
                     wordsForSymbolFinal = wordsForSymbol;
                 }
                 else

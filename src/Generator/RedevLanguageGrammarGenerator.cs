@@ -504,6 +504,10 @@ namespace GCS.Generator
             parenthesisWithRules = new List<GeneratorRule>();
             parenthesisWithoutRules = new List<GeneratorRule>();
             branchRules = new List<GeneratorRule>();
+            iterativeSchemas.Clear();
+            parenthesisWithoutSchemas.Clear();
+            parenthesisWithSchemas.Clear();
+            branchSchemas.Clear();
 
             List<SymbolType> iter1 = new List<SymbolType>() { SymbolType.stTerminal, SymbolType.stNonterminal }; ;
             List<SymbolType> iter2 = new List<SymbolType>() { SymbolType.stNonterminal , SymbolType.stTerminal};
