@@ -149,8 +149,12 @@ namespace GCS.Objects
 
 		~UID()
 		{
-			// The ID stays taken until the garbage collector finalizes this UID.
-			myNamespace.Free(myID);
+			// The ID stays taken until the garbage collector finalizes this UID. One freed before
+			// (Simulator.Remove) may belong to another owner by then, and stays taken.
+			if (myNamespace.LookupByID(myID) == myOwner)
+			{
+				myNamespace.Free(myID);
+			}
 		}
 	}
 }

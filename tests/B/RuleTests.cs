@@ -110,6 +110,14 @@ namespace Tests.B
 			Simulator3d sim = new Simulator3d();
 			Exception error = Assert.Throws<Exception>(() => new Simulatable3d(sim, (Resource)resources.Namespace.LookupByID("nomesh")));
 			Assert.Equal("Mesh Not Found!", error.Message);
+			Assert.Empty(sim.Simulatables.Items);
+			// The next thing takes the ID freed with it, and keeps it once the failed one is collected.
+			resources.SearchDirectory("Objects3d");
+			Simulatable3d crate = new Simulatable3d(sim, (Resource)resources.Namespace.LookupByID("crate"));
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			Assert.Same(crate, sim.Simulatables.LookupByID("0"));
+			sim.Step();
 			sim.View.CloseDevice();
 			Directory.Delete(folder, true);
 		}

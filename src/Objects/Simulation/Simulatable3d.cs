@@ -30,8 +30,9 @@ namespace GCS.Objects.Simulation
 			IAnimatedMesh mesh = myWorld.View.SceneManager.GetMesh(MeshPath);
 			if (mesh == null)
 			{
-				// Thrown after registration with the world, so a failed construction still leaves
-				// this entity registered there.
+				// Thrown after registration with the world, so a failed construction first takes
+				// this entity out of it again.
+				myWorld.Remove(this);
 				throw new Exception("Mesh Not Found!");
 			}
 			Node = myWorld.View.SceneManager.AddAnimatedMeshSceneNode(
