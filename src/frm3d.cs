@@ -322,17 +322,24 @@ namespace GCS
 
 			GCS.Objects.Simulation.Simulatable3d newobj=null;
 
-			// Convert.ToDecimal throws on the placeholder text or non-numeric input, and nothing
-			// here catches it. Decimal parsing follows the current culture's number format.
-			float x = (float)System.Convert.ToDecimal(txtX.Text);
-			float y = (float)System.Convert.ToDecimal(txtY.Text);
-			float z = (float)System.Convert.ToDecimal(txtZ.Text);
+			try
+			{
+				// Convert.ToDecimal throws on the placeholder text or non-numeric input, and the catch
+				// below shows it. Decimal parsing follows the current culture's number format.
+				float x = (float)System.Convert.ToDecimal(txtX.Text);
+				float y = (float)System.Convert.ToDecimal(txtY.Text);
+				float z = (float)System.Convert.ToDecimal(txtZ.Text);
 
 				// The object is built from the selected resource and placed afterwards. If nothing
 				// is selected, SelectedItem is null and this throws.
 				newobj= new GCS.Objects.Simulation.Simulatable3d(Simulator,
 					(GCS.Objects.Resources.Resource)ResMan.Namespace.LookupByID(lstTypes.SelectedItem.ToString()));
 				newobj.PopTo(new Vector3D(x,y,z));
+			}
+			catch(System.Exception ex)
+			{
+				stbStatus.Text=ex.Message;
+			}
 		}
 
 		private void btnSimulatables_Click(object sender, System.EventArgs e)
@@ -377,15 +384,22 @@ namespace GCS
 		{
 			stbStatus.Text="Ready";
 
-			float x = (float)System.Convert.ToDecimal(txtX.Text);
-			float y = (float)System.Convert.ToDecimal(txtY.Text);
-			float z = (float)System.Convert.ToDecimal(txtZ.Text);
+			try
+			{
+				float x = (float)System.Convert.ToDecimal(txtX.Text);
+				float y = (float)System.Convert.ToDecimal(txtY.Text);
+				float z = (float)System.Convert.ToDecimal(txtZ.Text);
 
-			// Same as btnAdd_Click, but it creates a PhysicsSimulatable, a Simulatable3d subtype,
-			// from the same resource and coordinates.
-			Simulatable3d newobj = new PhysicsSimulatable(Simulator,
-				(Resource)ResMan.Namespace.LookupByID(lstTypes.SelectedItem.ToString()) );
-			newobj.PopTo(new Vector3D(x,y,z));
+				// Same as btnAdd_Click, but it creates a PhysicsSimulatable, a Simulatable3d subtype,
+				// from the same resource and coordinates.
+				Simulatable3d newobj = new PhysicsSimulatable(Simulator,
+					(Resource)ResMan.Namespace.LookupByID(lstTypes.SelectedItem.ToString()) );
+				newobj.PopTo(new Vector3D(x,y,z));
+			}
+			catch(System.Exception ex)
+			{
+				stbStatus.Text=ex.Message;
+			}
 		}
 
 		private void SimulatablesToolStripMenuItemClick(object sender, EventArgs e)

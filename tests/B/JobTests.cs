@@ -58,6 +58,35 @@ namespace Tests.B
 		}
 
 		[Fact]
+		public void B2_B3_WithoutANumberInXYZOrATypeNothingIsAddedAndTheStatusBarSaysWhy()
+		{
+			frm3d form = SimFolder.Start(out Simulator3d sim);
+			StatusBar status = SimFolder.Find<StatusBar>(form, "stbStatus");
+			string[] buttons = { "btnAdd", "button1" };
+			foreach (string button in buttons)
+			{
+				// The placeholders X, Y and Z, then numbers, with no type picked.
+				SimFolder.Find<Button>(form, button).PerformClick();
+				Assert.NotEqual("Ready", status.Text);
+				SimFolder.Find<TextBox>(form, "txtX").Text = "1";
+				SimFolder.Find<TextBox>(form, "txtY").Text = "2";
+				SimFolder.Find<TextBox>(form, "txtZ").Text = "3";
+				SimFolder.Find<Button>(form, button).PerformClick();
+				Assert.NotEqual("Ready", status.Text);
+			}
+			foreach (string button in buttons)
+			{
+				SimFolder.Add(form, "crate", "1", "x", "3", button);
+				Assert.NotEqual("Ready", status.Text);
+			}
+			Assert.Empty(sim.Simulatables.Items);
+			SimFolder.Add(form, "crate", "1", "2", "3");
+			Assert.Equal("Ready", status.Text);
+			AssertAt(Item(sim, "0"), 1, 2, 3);
+			Close(form, sim);
+		}
+
+		[Fact]
 		public void B4_StepStartAndStopRunEachItemsScripts()
 		{
 			frm3d form = SimFolder.Start(out Simulator3d sim);
