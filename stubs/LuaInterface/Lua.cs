@@ -38,6 +38,11 @@ namespace LuaInterface
 			return myLua.DoFile(fileName);
 		}
 
+		public void Dispose()
+		{
+			myLua.Dispose();
+		}
+
 		private void Open(string name, KeraLua.LuaFunction opener)
 		{
 			myLua.State.RequireF(name, opener, true);

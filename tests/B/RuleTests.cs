@@ -123,6 +123,31 @@ namespace Tests.B
 		}
 
 		[Fact]
+		public void AStepsInterpretersAreClosedWhenItsActionsEnd()
+		{
+			Simulator world = new Simulator();
+			ResourceManager resources = new ResourceManager("Objects");
+			resources.SearchDirectory("Objects3d");
+			ScriptedSimulatable crate = new ScriptedSimulatable(world);
+			((Resource)resources.Namespace.LookupByID("crate")).Type(crate);
+			crate.QueueAction("open");
+			WeakReference stepped = Step(world, crate);
+			Assert.Equal("yes", crate.State["opened"]);
+			Assert.Equal(1L, Convert.ToInt64(crate.State["age"]));
+			// The state that the step replaced was given to the action's and the step script's
+			// interpreters alone: once they are closed, nothing holds it.
+			GC.Collect();
+			Assert.False(stepped.IsAlive);
+		}
+
+		private static WeakReference Step(Simulator world, BaseSimulatable thing)
+		{
+			WeakReference state = new WeakReference(thing.State);
+			world.Step();
+			return state;
+		}
+
+		[Fact]
 		public void AThingFitsWhereNoOtherNodeIsInTheWay()
 		{
 			Simulator3d sim = new Simulator3d();

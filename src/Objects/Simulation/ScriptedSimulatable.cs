@@ -58,8 +58,8 @@ namespace GCS.Objects.Simulation
 
 		protected virtual void RunAction(string ActionName)
 		{
-			// A new interpreter is created for each action, so no Lua globals survive between
-			// actions or steps.
+			// A new interpreter is created for each action and disposed at its end, so no Lua
+			// globals survive between actions or steps.
 			Lua lua = new Lua();
 			lua.OpenBaseLib();
 			lua.OpenMathLib();
@@ -77,6 +77,7 @@ namespace GCS.Objects.Simulation
 				// other than a Hashtable.
 				myNewState = (Hashtable)lua["myNewState"];
 			}
+			lua.Dispose();
 		}
 	}
 }
