@@ -49,10 +49,11 @@ namespace GCS.Objects.Resources
 				// A repeated attribute name throws, because Hashtable.Add rejects duplicate keys.
 				myDefaultAttributes.Add(thisProperty.Attributes["name"].Value, thisProperty.Attributes["value"].Value);
 			}
-			// Set after the XML attributes so they override same-named entries. They use the
-			// assigned ID; for example, id "crate" gives directory "Objects3d/crate/".
+			// Set after the XML attributes so they override same-named entries. The type is the
+			// assigned ID, the directory the metafile's folder; for example, "Objects3d/crate/crate.xml"
+			// gives directory "Objects3d/crate/".
 			myDefaultAttributes["objecttype"] = myUID.ID;
-			myDefaultAttributes["directory"] = "Objects3d/" + myUID.ID + "/";
+			myDefaultAttributes["directory"] = System.IO.Path.GetDirectoryName(myMetafile) + "/";
 			// Actions definition
 			myDefaultActions = new ArrayList();
 			foreach (XmlNode action in MetaDoc.SelectNodes("object/actions/action"))
