@@ -110,8 +110,41 @@ namespace Tests.B
 			Simulator3d sim = new Simulator3d();
 			Exception error = Assert.Throws<Exception>(() => new Simulatable3d(sim, (Resource)resources.Namespace.LookupByID("nomesh")));
 			Assert.Equal("Mesh Not Found!", error.Message);
+			Assert.Empty(sim.Simulatables.Items);
+			// The next thing takes the ID freed with it, and keeps it once the failed one is collected.
+			resources.SearchDirectory("Objects3d");
+			Simulatable3d crate = new Simulatable3d(sim, (Resource)resources.Namespace.LookupByID("crate"));
+			GC.Collect();
+			GC.WaitForPendingFinalizers();
+			Assert.Same(crate, sim.Simulatables.LookupByID("0"));
+			sim.Step();
 			sim.View.CloseDevice();
 			Directory.Delete(folder, true);
+		}
+
+		[Fact]
+		public void AStepsInterpretersAreClosedWhenItsActionsEnd()
+		{
+			Simulator world = new Simulator();
+			ResourceManager resources = new ResourceManager("Objects");
+			resources.SearchDirectory("Objects3d");
+			ScriptedSimulatable crate = new ScriptedSimulatable(world);
+			((Resource)resources.Namespace.LookupByID("crate")).Type(crate);
+			crate.QueueAction("open");
+			WeakReference stepped = Step(world, crate);
+			Assert.Equal("yes", crate.State["opened"]);
+			Assert.Equal(1L, Convert.ToInt64(crate.State["age"]));
+			// The state that the step replaced was given to the action's and the step script's
+			// interpreters alone: once they are closed, nothing holds it.
+			GC.Collect();
+			Assert.False(stepped.IsAlive);
+		}
+
+		private static WeakReference Step(Simulator world, BaseSimulatable thing)
+		{
+			WeakReference state = new WeakReference(thing.State);
+			world.Step();
+			return state;
 		}
 
 		[Fact]
