@@ -11,7 +11,7 @@ using Xunit;
 namespace Tests.B
 {
 	/// <summary>
-	/// The rules that the jobs rest on: the two phases of a step, ID reuse, typing from a resource,
+	/// The rules that the windows rest on: the two phases of a step, ID reuse, typing from a resource,
 	/// and what fits where.
 	/// </summary>
 	[Collection(SimFolder.Name)]
@@ -164,7 +164,7 @@ namespace Tests.B
 			fixedOne.Node.Scale = new Vector3D(3, 3, 3);
 			Assert.False(sim.WillFit(new Vector3D(1.9F, 0, 0), moving));
 			Assert.False(sim.PlaceAt(moving, new Vector3D(1.9F, 0, 0)));
-			JobTests.AssertAt(moving, 5, 5, 5);
+			WindowTests.AssertAt(moving, 5, 5, 5);
 			sim.View.CloseDevice();
 		}
 	}

@@ -11,13 +11,13 @@ using Xunit;
 namespace Tests.B
 {
 	/// <summary>
-	/// Jobs B1-B6 through frm3d and the windows it opens, started as GCSMain.Main starts them.
+	/// frm3d and the windows it opens, started as GCSMain.Main starts them.
 	/// </summary>
 	[Collection(SimFolder.Name)]
-	public class JobTests
+	public class WindowTests
 	{
 		[Fact]
-		public void B1_TypesAreListedAndTheChosenOnesDescriptionShows()
+		public void TypesAreListedAndTheChosenOnesDescriptionShows()
 		{
 			frm3d form = SimFolder.Start(out Simulator3d sim);
 			ListBox types = SimFolder.Find<ListBox>(form, "lstTypes");
@@ -28,7 +28,7 @@ namespace Tests.B
 		}
 
 		[Fact]
-		public void B2_ItemsAreAddedAtXYZButNotWarpedToAnOccupiedPlace()
+		public void ItemsAreAddedAtXYZButNotWarpedToAnOccupiedPlace()
 		{
 			frm3d form = SimFolder.Start(out Simulator3d sim);
 			SimFolder.Add(form, "crate", "1", "2", "3");
@@ -42,7 +42,7 @@ namespace Tests.B
 		}
 
 		[Fact]
-		public void B3_APhysicalItemFallsStepByStepAndRestsOnWhatIsBelow()
+		public void APhysicalItemFallsStepByStepAndRestsOnWhatIsBelow()
 		{
 			frm3d form = SimFolder.Start(out Simulator3d sim);
 			SimFolder.Add(form, "crate", "0", "0", "3");
@@ -58,7 +58,7 @@ namespace Tests.B
 		}
 
 		[Fact]
-		public void B2_B3_WithoutANumberInXYZOrATypeNothingIsAddedAndTheStatusBarSaysWhy()
+		public void WithoutANumberInXYZOrATypeNothingIsAddedAndTheStatusBarSaysWhy()
 		{
 			frm3d form = SimFolder.Start(out Simulator3d sim);
 			StatusBar status = SimFolder.Find<StatusBar>(form, "stbStatus");
@@ -87,7 +87,7 @@ namespace Tests.B
 		}
 
 		[Fact]
-		public void B4_StepStartAndStopRunEachItemsScripts()
+		public void StepStartAndStopRunEachItemsScripts()
 		{
 			frm3d form = SimFolder.Start(out Simulator3d sim);
 			SimFolder.Add(form, "crate", "0", "0", "0");
@@ -121,7 +121,7 @@ namespace Tests.B
 		}
 
 		[Fact]
-		public void B5_TheSimulatablesWindowListsShowsSetsAndQueuesAnAction()
+		public void TheSimulatablesWindowListsShowsSetsAndQueuesAnAction()
 		{
 			frm3d form = SimFolder.Start(out Simulator3d sim);
 			SimFolder.Add(form, "crate", "0", "0", "0");
@@ -154,7 +154,7 @@ namespace Tests.B
 		}
 
 		[Fact]
-		public void B6_TheCameraWindowMovesTheCamera()
+		public void TheCameraWindowMovesTheCamera()
 		{
 			frm3d form = SimFolder.Start(out Simulator3d sim);
 			MenuStrip menu = SimFolder.Find<MenuStrip>(form, "menuStrip1");
