@@ -252,9 +252,9 @@ namespace GCS
 			
 			this.ResumeLayout(false);
 
-			foreach(object obj in ResMan.Namespace.Items.Keys)
+			foreach(object id in ResMan.Namespace.Items.Keys)
 			{
-				lstTypes.Items.Add(obj.ToString());
+				lstTypes.Items.Add(id.ToString());
 			}
 			Cache = new GCS.Objects.Resources.ImageCache();
 
@@ -312,21 +312,21 @@ namespace GCS
 
 			this.SuspendLayout();
 
-			foreach(GCS.Objects.Simulation.Simulatable2d obj in Simulator.Simulatables.Items.Values)
+			foreach(GCS.Objects.Simulation.Simulatable2d simulatable in Simulator.Simulatables.Items.Values)
 			{
-				if(obj.State["sprite"]!=null)
+				if(simulatable.State["sprite"]!=null)
 				{
-					int xloc=((int)obj.State["xlocation"])-xoffset;
+					int xloc=((int)simulatable.State["xlocation"])-xoffset;
 
-					int yloc=((int)obj.State["ylocation"])-yoffset;
-					System.Windows.Forms.PictureBox sprite=obj.picSprite;
+					int yloc=((int)simulatable.State["ylocation"])-yoffset;
+					System.Windows.Forms.PictureBox sprite=simulatable.picSprite;
 					// Only sprites whose top-left corner falls inside the 500x500 view are placed.
 					// Others are queued in arySpriteBoxes and taken off the panel by ClearOld
 					// below.
 					if(xloc>-1 && xloc<500 && yloc>-1 && yloc<500)
 					{
 						
-						sprite.Image=this.Cache.GetImage(obj.Sprite);
+						sprite.Image=this.Cache.GetImage(simulatable.Sprite);
 						sprite.Left=xloc;
 						sprite.Top=yloc;
 						sprite.Width=sprite.Image.Width;
@@ -363,9 +363,9 @@ namespace GCS
 		/// </summary>
 		void ClearOld()
 		{
-			foreach(object obj in arySpriteBoxes)
+			foreach(Control sprite in arySpriteBoxes)
 			{
-				pnlPictures.Controls.Remove((Control)obj);
+				pnlPictures.Controls.Remove(sprite);
 			}
 			arySpriteBoxes.Clear();
 		}

@@ -308,9 +308,9 @@ namespace GCS
 		/// </summary>
 		private void frm2d_Load(object sender, System.EventArgs e)
 		{
-			foreach(object obj in ResMan.Namespace.Items.Keys)
+			foreach(object id in ResMan.Namespace.Items.Keys)
 			{
-				lstTypes.Items.Add(obj.ToString());
+				lstTypes.Items.Add(id.ToString());
 			}
 
 			stbStatus.Text="Ready";
