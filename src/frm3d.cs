@@ -261,7 +261,7 @@ namespace GCS
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedToolWindow;
 			this.Name = "frm3d";
 			this.Text = "The GCS";
-			this.Load += new System.EventHandler(this.frm2d_Load);
+			this.Load += new System.EventHandler(this.frm3d_Load);
 			this.menuStrip1.ResumeLayout(false);
 			this.menuStrip1.PerformLayout();
 			this.ResumeLayout(false);
@@ -303,10 +303,9 @@ namespace GCS
 		}
 
 		/// <summary>
-		/// The name comes from the 2D form, but it is wired to this form's Load event and fills the
-		/// type list from the shared resource manager.
+		/// Fills the type list from the shared resource manager.
 		/// </summary>
-		private void frm2d_Load(object sender, System.EventArgs e)
+		private void frm3d_Load(object sender, System.EventArgs e)
 		{
 			foreach(object id in ResMan.Namespace.Items.Keys)
 			{
