@@ -185,19 +185,19 @@ namespace GCS
 				// The cast assumes every owner in the namespace is a BaseSimulatable.
 				BaseSimulatable simulatable = (BaseSimulatable)mySimulatables[lstSimulatables.SelectedItem];
 				lstStateItems.Items.Clear();
-				foreach (object thing in simulatable.State.Keys)
+				foreach (object key in simulatable.State.Keys)
 				{
-					lstStateItems.Items.Add(thing);
+					lstStateItems.Items.Add(key);
 				}
 				lstActions.Items.Clear();
 				// Only ScriptedSimulatable adds the "scripted" capability, which is what makes the
 				// cast below hold.
 				if (simulatable.capabilities.Contains("scripted"))
 				{
-					ScriptedSimulatable noob = (ScriptedSimulatable)simulatable;
-					foreach (object thing in noob.Actions)
+					ScriptedSimulatable scripted = (ScriptedSimulatable)simulatable;
+					foreach (object action in scripted.Actions)
 					{
-						lstActions.Items.Add(thing);
+						lstActions.Items.Add(action);
 					}
 				}
 			}
