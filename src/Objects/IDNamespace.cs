@@ -174,8 +174,7 @@ namespace GCS.Objects
 			get 
 			{
 				// A snapshot copy; later takes and frees do not show up in it.
-				ArrayList A = new ArrayList(IDUsers.Values);
-				return A;
+				return new ArrayList(IDUsers.Values);
 			}
 		}
 
@@ -187,8 +186,7 @@ namespace GCS.Objects
 		{
 			// Shallow copy: owners are shared, and existing UIDs still point at the original
 			// namespace.
-			IDNamespace NewByGod = new IDNamespace(this);
-			return NewByGod;
+			return new IDNamespace(this);
 		}
 	}
 

@@ -41,7 +41,7 @@ namespace GCS.Objects.Resources
 		{
 			// The resource stays reachable only as an owner in the namespace table, through
 			// Namespace.Items.
-			Resource r = new Resource(resfile, this);
+			new Resource(resfile, this);
 		}
 
 		public IDNamespace Namespace

@@ -66,8 +66,7 @@ namespace GCS.Objects.Simulation
 				float x = (float)Convert.ToDouble(myState["xlocation"]);
 				float y = (float)Convert.ToDouble(myState["ylocation"]);
 				float z = (float)Convert.ToDouble(myState["zlocation"]);
-				Vector3D position = new Vector3D( x,y,z );
-				return position;
+				return new Vector3D( x,y,z );
 			}
 			set
 			{
@@ -91,8 +90,7 @@ namespace GCS.Objects.Simulation
 				float x = (float)Convert.ToDecimal(myState["xrotation"]);
 				float y = (float)Convert.ToDecimal(myState["yrotation"]);
 				float z = (float)Convert.ToDecimal(myState["zrotation"]);
-				Vector3D rotation = new Vector3D( x,y,z );
-				return rotation;
+				return new Vector3D( x,y,z );
 			}
 			set
 			{
@@ -113,8 +111,7 @@ namespace GCS.Objects.Simulation
 				float x = (float)Convert.ToDecimal(myState["xscale"]);
 				float y = (float)Convert.ToDecimal(myState["yscale"]);
 				float z = (float)Convert.ToDecimal(myState["zscale"]);
-				Vector3D Scale = new Vector3D( x,y,z );
-				return Scale;
+				return new Vector3D( x,y,z );
 			}
 			set
 			{
@@ -126,14 +123,12 @@ namespace GCS.Objects.Simulation
 
 		public Vector3D IrrVector()
 		{
-			Vector3D returnVector = new Vector3D(0,0,0);
-			return returnVector;
+			return new Vector3D(0,0,0);
 		}
 
 		public Vector3D IrrVector(float x, float y, float z)
 		{
-			Vector3D returnVector = new Vector3D(x,y,z);
-			return returnVector;
+			return new Vector3D(x,y,z);
 		}
 
 		/// <summary>
