@@ -237,7 +237,7 @@ namespace GCS
 		{
 			// These sizes match xsize and ysize, which RedrawWorld also assumes as the visible
 			// range.
-			Simulator=new GCS.Objects.Simulation.Simulator2d(500,500);
+			Simulator=new GCS.Objects.Simulation.Simulator2d(xsize,ysize);
 			ResMan=new GCS.Objects.Resources.ResourceManager("Objects");
 			ResMan.SearchDirectory("Objects");
 
@@ -323,7 +323,7 @@ namespace GCS
 					// Only sprites whose top-left corner falls inside the 500x500 view are placed.
 					// Others are queued in arySpriteBoxes and taken off the panel by ClearOld
 					// below.
-					if(xloc>-1 && xloc<500 && yloc>-1 && yloc<500)
+					if(xloc>-1 && xloc<xviewsize && yloc>-1 && yloc<yviewsize)
 					{
 						
 						sprite.Image=this.Cache.GetImage(simulatable.Sprite);

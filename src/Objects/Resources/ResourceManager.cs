@@ -26,7 +26,7 @@ namespace GCS.Objects.Resources
 				}
 				// Each file becomes a Resource. Duplicate ids across files get different assigned
 				// IDs rather than failing.
-				foreach (string strFile in Directory.GetFiles(dir, "*.xml"))
+				foreach (string strFile in Directory.GetFiles(dir, "*." + RESEXT))
 				{
 					ProcessFile(strFile);
 				}
