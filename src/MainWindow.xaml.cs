@@ -805,20 +805,20 @@ namespace GCS
             }
             else
             {
-                List<MappingModel.WPTNode> l_test = mpModel.GetMappingWPT(WPTNodeList, mpViewModel.Altitude, mpViewModel.AirLine_Distance, mpViewModel.TakePhoto_Distance, mpViewModel.GuidePointDistance, mpViewModel.Angle, mpViewModel.HDistance, mpViewModel.VDistance, mpViewModel.Direction, 5);
+                List<MappingModel.WPTNode> mappingWPT = mpModel.GetMappingWPT(WPTNodeList, mpViewModel.Altitude, mpViewModel.AirLine_Distance, mpViewModel.TakePhoto_Distance, mpViewModel.GuidePointDistance, mpViewModel.Angle, mpViewModel.HDistance, mpViewModel.VDistance, mpViewModel.Direction, 5);
                 
                 // The editable list is cleared and refilled, so any hand-placed route is replaced
                 // by the survey route.
                 ViewModels.MainWindowViewModel.modify_current_wpt.Clear();
 
-                for (int i = 0; i < l_test.Count; i++)
+                for (int i = 0; i < mappingWPT.Count; i++)
                 {
                     GCSProtocol.gcsprotocol_wp wp = new GCSProtocol.gcsprotocol_wp();
                     wp.ID = i + 1;
-                    wp.Lat = l_test[i].Lat;
-                    wp.Lng = l_test[i].Lng;
-                    wp.Altitude = l_test[i].Altitude;
-                    wp.Act = l_test[i].Act;
+                    wp.Lat = mappingWPT[i].Lat;
+                    wp.Lng = mappingWPT[i].Lng;
+                    wp.Altitude = mappingWPT[i].Altitude;
+                    wp.Act = mappingWPT[i].Act;
                     ViewModels.MainWindowViewModel.modify_current_wpt.Add(wp);
                     ModifyWPT_To_WPT(ViewModels.MainWindowViewModel.modify_current_wpt, current_wpt);
                 }
@@ -829,15 +829,14 @@ namespace GCS
 
                 l_path.Clear();
 
-                foreach (GCSProtocol.gcsprotocol_wp test in current_wpt)
+                foreach (GCSProtocol.gcsprotocol_wp wp in current_wpt)
                 {
-                    GCSProtocol.gcsprotocol_wp test1 = test;
-                    node.Lat = test1.Lat;
-                    node.Lng = test1.Lng;
+                    node.Lat = wp.Lat;
+                    node.Lng = wp.Lng;
                     l_path.Add(node);
 
                     GMapMarker Marker = new GMapMarker(node);
-                    Marker.Shape = new CustomMarker.WayPointMarker(this, Marker, "custom position marker", test1.ID);
+                    Marker.Shape = new CustomMarker.WayPointMarker(this, Marker, "custom position marker", wp.ID);
                     Marker.Offset = new System.Windows.Point(-15, -15);
                     Marker.ZIndex = Int32.MaxValue;
                     MainMap.Markers.Add(Marker);
@@ -1552,14 +1551,14 @@ namespace GCS
             l_path.Clear();
             
 
-            foreach (GCSProtocol.gcsprotocol_wp test in current_wpt)
+            foreach (GCSProtocol.gcsprotocol_wp wp in current_wpt)
             {
-                node.Lat = test.Lat;
-                node.Lng = test.Lng;
+                node.Lat = wp.Lat;
+                node.Lng = wp.Lng;
                 l_path.Add(node);
 
                 GMapMarker Marker = new GMapMarker(node);
-                Marker.Shape = new CustomMarker.WayPointMarker(this, Marker, "custom position marker", test.ID);
+                Marker.Shape = new CustomMarker.WayPointMarker(this, Marker, "custom position marker", wp.ID);
                 Marker.Offset = new System.Windows.Point(-15, -15);
                 Marker.ZIndex = Int32.MaxValue;
                 MainMap.Markers.Add(Marker);
