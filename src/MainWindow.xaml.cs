@@ -1292,15 +1292,15 @@ namespace GCS
         private void SaveTrack(object obj)
         {
             XmlDocument xmlDoct = new XmlDocument();
-            byte MapToExport__Flag = 0;
+            byte mapProvider = 0;
             if (MainMap.MapProvider == GMapProviders.GoogleChinaHybridMap)
-                MapToExport__Flag = 0;
+                mapProvider = 0;
             if (MainMap.MapProvider == GMapProviders.BingHybridMap)
-                MapToExport__Flag = 1;
+                mapProvider = 1;
             if (MainMap.MapProvider == GMapProviders.AMapStatelite)
-                MapToExport__Flag = 2;
+                mapProvider = 2;
 
-            xmlDoct = PathFly.SaveTrack(l_track, MainMap.Position.Lng, MainMap.Position.Lat, MainMap.Zoom, MapToExport__Flag);
+            xmlDoct = PathFly.SaveTrack(l_track, MainMap.Position.Lng, MainMap.Position.Lat, MainMap.Zoom, mapProvider);
             
 
 
@@ -1413,13 +1413,13 @@ namespace GCS
 
             XmlDocument xmlDoct = new XmlDocument();
 
-            byte MapToExport__Flag = 0;
+            byte mapProvider = 0;
             if (MainMap.MapProvider == GMapProviders.GoogleChinaHybridMap)
-                MapToExport__Flag = 0;
+                mapProvider = 0;
             if (MainMap.MapProvider == GMapProviders.BingHybridMap)
-                MapToExport__Flag = 1;
+                mapProvider = 1;
             if (MainMap.MapProvider == GMapProviders.AMapStatelite)
-                MapToExport__Flag = 2;
+                mapProvider = 2;
 
             ModifyWPT_To_WPT(ViewModels.MainWindowViewModel.modify_current_wpt, current_wpt);
 
@@ -1434,7 +1434,7 @@ namespace GCS
 
 
             current_wpt.AddFirst(emergencyPoint);
-            xmlDoct = GCSProtocol.WPT.ExprotWPT(current_wpt, MainMap.Position.Lng, MainMap.Position.Lat, MainMap.Zoom, MapToExport__Flag);
+            xmlDoct = GCSProtocol.WPT.ExprotWPT(current_wpt, MainMap.Position.Lng, MainMap.Position.Lat, MainMap.Zoom, mapProvider);
             current_wpt.Remove(emergencyPoint);
 
 
@@ -2260,11 +2260,11 @@ namespace GCS
             Int32 cnt = 1;
             foreach (PointLatLng node in l_path)
             {
-                GMapMarker Marker_f = new GMapMarker(node);
-                Marker_f.Shape = new CustomMarker.WayPointMarker(this, Marker_f, "custom position marker", cnt++, true);
-                Marker_f.Offset = new System.Windows.Point(-15, -15);
-                Marker_f.ZIndex = Int32.MaxValue;
-                MainMap.Markers.Add(Marker_f);
+                GMapMarker Marker = new GMapMarker(node);
+                Marker.Shape = new CustomMarker.WayPointMarker(this, Marker, "custom position marker", cnt++, true);
+                Marker.Offset = new System.Windows.Point(-15, -15);
+                Marker.ZIndex = Int32.MaxValue;
+                MainMap.Markers.Add(Marker);
             }
             wpt_Route = new GMapRoute(l_path);
             MainMap.Markers.Add(wpt_Route);
