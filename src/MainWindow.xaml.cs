@@ -2135,7 +2135,6 @@ namespace GCS
 
             mwvm.MapLat = node.Lat;
             mwvm.MapLng = node.Lng;
-            GMapRoute route;
             //路点规划状态下函数
             if (WPDesign_Flag == 1)
             {
@@ -2150,9 +2149,8 @@ namespace GCS
                     l_path_temp.Add(l_path.Last());
                     l_path_temp.Add(node);
 
-                    route = new GMapRoute(l_path_temp);
-                    wpd_Route = route;
-                    MainMap.Markers.Add(route);
+                    wpd_Route = new GMapRoute(l_path_temp);
+                    MainMap.Markers.Add(wpd_Route);
                     l_path_temp.Clear();
                     if (l_pathCount != l_path.Count)
                         l_pathCount = l_path.Count;
