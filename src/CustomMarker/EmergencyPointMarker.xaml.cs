@@ -84,13 +84,13 @@ namespace GCS.CustomMarker
             this.Popup = new Popup();
             this.Label = new Label();
             
-            this.Loaded += new RoutedEventHandler(CustomMarkerDemo_Loaded);
-            this.SizeChanged += new SizeChangedEventHandler(CustomMarkerDemo_SizeChanged);
+            this.Loaded += new RoutedEventHandler(EmergencyPointMarker_Loaded);
+            this.SizeChanged += new SizeChangedEventHandler(EmergencyPointMarker_SizeChanged);
             this.MouseEnter += new MouseEventHandler(MarkerControl_MouseEnter);
             this.MouseLeave += new MouseEventHandler(MarkerControl_MouseLeave);
-            this.MouseMove += new MouseEventHandler(CustomMarkerDemo_MouseMove);
-            this.MouseLeftButtonUp += new MouseButtonEventHandler(CustomMarkerDemo_MouseLeftButtonUp);
-            this.MouseLeftButtonDown += new MouseButtonEventHandler(CustomMarkerDemo_MouseLeftButtonDown);
+            this.MouseMove += new MouseEventHandler(EmergencyPointMarker_MouseMove);
+            this.MouseLeftButtonUp += new MouseButtonEventHandler(EmergencyPointMarker_MouseLeftButtonUp);
+            this.MouseLeftButtonDown += new MouseButtonEventHandler(EmergencyPointMarker_MouseLeftButtonDown);
 
             // With Mouse placement, the popup appears at the pointer whenever it is opened.
             this.Popup.Placement = System.Windows.Controls.Primitives.PlacementMode.Mouse;
@@ -120,13 +120,13 @@ namespace GCS.CustomMarker
             this.Popup = new Popup();
             this.Label = new Label();
 
-            this.Loaded += new RoutedEventHandler(CustomMarkerDemo_Loaded);
-            this.SizeChanged += new SizeChangedEventHandler(CustomMarkerDemo_SizeChanged);
+            this.Loaded += new RoutedEventHandler(EmergencyPointMarker_Loaded);
+            this.SizeChanged += new SizeChangedEventHandler(EmergencyPointMarker_SizeChanged);
             this.MouseEnter += new MouseEventHandler(MarkerControl_MouseEnter);
             this.MouseLeave += new MouseEventHandler(MarkerControl_MouseLeave);
-            this.MouseMove += new MouseEventHandler(CustomMarkerDemo_MouseMove);
-            this.MouseLeftButtonUp += new MouseButtonEventHandler(CustomMarkerDemo_MouseLeftButtonUp);
-            this.MouseLeftButtonDown += new MouseButtonEventHandler(CustomMarkerDemo_MouseLeftButtonDown);
+            this.MouseMove += new MouseEventHandler(EmergencyPointMarker_MouseMove);
+            this.MouseLeftButtonUp += new MouseButtonEventHandler(EmergencyPointMarker_MouseLeftButtonUp);
+            this.MouseLeftButtonDown += new MouseButtonEventHandler(EmergencyPointMarker_MouseLeftButtonDown);
 
             this.Popup.Placement = System.Windows.Controls.Primitives.PlacementMode.Mouse;
 
@@ -148,7 +148,7 @@ namespace GCS.CustomMarker
         /// <summary>
         /// Loaded event handler of the <see cref="EmergencyPointMarker"/> class.
         /// </summary>
-        void CustomMarkerDemo_Loaded(object sender, RoutedEventArgs e)
+        void EmergencyPointMarker_Loaded(object sender, RoutedEventArgs e)
         {
             // Freeze makes the image source read-only; CanFreeze is checked first because Freeze
             // throws on sources that cannot be frozen.
@@ -158,7 +158,7 @@ namespace GCS.CustomMarker
             }
         }
 
-        void CustomMarkerDemo_SizeChanged(object sender, SizeChangedEventArgs e)
+        void EmergencyPointMarker_SizeChanged(object sender, SizeChangedEventArgs e)
         {
 
             // Centres the icon on the coordinate: a 30 by 30 icon gets offset (-15, -15), unlike
@@ -170,7 +170,7 @@ namespace GCS.CustomMarker
         /// <summary>
         /// MouseMove event handler of the <see cref="EmergencyPointMarker"/> class.
         /// </summary>
-        void CustomMarkerDemo_MouseMove(object sender, MouseEventArgs e)
+        void EmergencyPointMarker_MouseMove(object sender, MouseEventArgs e)
         {
             // Requires a press, capture and permission to drag; with markerDrag false the handler
             // does nothing even while the mouse is captured.
@@ -190,7 +190,7 @@ namespace GCS.CustomMarker
         /// <summary>
         /// MouseLeftButtonDown event handler of the <see cref="EmergencyPointMarker"/> class.
         /// </summary>
-        void CustomMarkerDemo_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        void EmergencyPointMarker_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             if (!this.IsMouseCaptured)
             {
@@ -203,7 +203,7 @@ namespace GCS.CustomMarker
         /// <summary>
         /// MouseLeftButtonUp event handler of the <see cref="EmergencyPointMarker"/> class.
         /// </summary>
-        void CustomMarkerDemo_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        void EmergencyPointMarker_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             if (this.IsMouseCaptured)
             {
