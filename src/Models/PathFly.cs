@@ -1,7 +1,7 @@
 /*
  * Writes a recorded flight track plus the current map view into an XmlDocument and reads it back.
  * SaveTrack adds one waypoint element per track_node through insertTrackNode, then one more
- * element with the same name from insertComment holding zoom, map centre and provider. LoadTrack
+ * element with the same name from insertMapView holding zoom, map centre and provider. LoadTrack
  * walks the root's children by position. It turns each child except the last into a track_node and
  * packs the last one's view data into a final track_node, so the loaded list is one longer than
  * the saved track.
@@ -30,7 +30,7 @@ namespace GCS.Models
                 // appends roll before pitch.
                 insertTrackNode(doc,root,i,l_track[i].Lng,l_track[i].Lat,l_track[i].Heading,l_track[i].Altitude,l_track[i].Pitch,l_track[i].Roll,l_track[i].time);
             }
-            insertComment(doc,root,l_track.Count,centerLng,centerLat,mapZoom,mapProvider);
+            insertMapView(doc,root,l_track.Count,centerLng,centerLat,mapZoom,mapProvider);
             return doc;
         }
         /// <summary>
@@ -149,7 +149,7 @@ namespace GCS.Models
         /// are zoom, centre longitude, centre latitude and provider label, which LoadTrack reads by
         /// position.
         /// </summary>
-        public static void insertComment(XmlDocument doc, XmlElement root,int id, double centerLng, double centerLat, double mapZoom, int mapProvider)
+        public static void insertMapView(XmlDocument doc, XmlElement root,int id, double centerLng, double centerLat, double mapZoom, int mapProvider)
         {
             XmlElement node = doc.CreateElement("航点");
             root.AppendChild(node);
