@@ -666,14 +666,14 @@ namespace GCS.Models
 			for (int i = 0; i < wpt.Count; ++i)
 			{
 				WPTNode p = new WPTNode();
-				WPTNode p0 = wpt[i];
+				WPTNode src = wpt[i];
 
-				double x0 = wpt[0].Lng, y0 = wpt[0].Lat, x1 = p0.Lng, y1 = p0.Lat;
+				double x0 = wpt[0].Lng, y0 = wpt[0].Lat, x1 = src.Lng, y1 = src.Lat;
 
 				p.Lng = (x1 - x0) * Math.Cos(angle * Math.PI / 180.0) - (y1 - y0) * Math.Sin(angle * Math.PI / 180.0) + x0;
 				p.Lat = (x1 - x0) * Math.Sin(angle * Math.PI / 180.0) + (y1 - y0) * Math.Cos(angle * Math.PI / 180.0) + y0;
-				p.Altitude = p0.Altitude;
-				p.Act = p0.Act;
+				p.Altitude = src.Altitude;
+				p.Act = src.Act;
 				res.Add(p);
 			}
 
