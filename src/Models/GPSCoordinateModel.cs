@@ -35,19 +35,15 @@ namespace GCS.Models
 
         public static double GetDeltaLat(double l)
         {
-            double dLat = 0;
-            dLat = l / 111000;
-            return dLat;
+            return l / 111000;
         }
 
         public static double GetDeltaLng(double l, double lat)
         {
-            double dLng = 0;
             double radLat = rad(lat);
             // A degree of longitude shrinks with cos(latitude): at 60 degrees cos is 0.5, so 111 m
             // gives 0.002 degrees, and near the poles the divisor approaches zero.
-            dLng = l / (111000 * Math.Cos(radLat));
-            return dLng;
+            return l / (111000 * Math.Cos(radLat));
         }
 
     }

@@ -11,10 +11,8 @@ namespace GCS.Models
 	{
 		public string[] SerialPort_Scan()
 		{
-			string[] serialPortList = null;
 			//取得可用的Serial Port清單
-			serialPortList = SerialPort.GetPortNames();
-			return serialPortList;
+			return SerialPort.GetPortNames();
 		}
 		/// <summary>
 		/// parity and stopBits are cast straight to the Parity and StopBits enums, so callers must
