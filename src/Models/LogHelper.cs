@@ -19,8 +19,8 @@ namespace GCS.Models
 
         public static void WriteLog(Type t, string msg)
         {
-            ILog loginfo = LogManager.GetLogger(t);
-            loginfo.Error(msg);
+            ILog log = LogManager.GetLogger(t);
+            log.Error(msg);
         }
     }
 }
