@@ -1218,7 +1218,7 @@ namespace GCS
             {
                 currentLang = sysCulture.Name;
             }
-            string currentPath = System.Environment.CurrentDirectory.ToString() + "\\";
+            string currentPath = System.Environment.CurrentDirectory + "\\";
             string filePath = "Resources/Languages/" + currentLang + ".xaml";
             string defaultFilePath = "Resources/Languages/en.xaml";
             try
@@ -1229,7 +1229,7 @@ namespace GCS
             {
                 try
                 {
-                    currentLang = sysCulture.TwoLetterISOLanguageName.ToString();
+                    currentLang = sysCulture.TwoLetterISOLanguageName;
                     filePath = "Resources/Languages/" + currentLang + ".xaml";
                     langRd = Application.LoadComponent(new Uri(filePath, UriKind.RelativeOrAbsolute)) as ResourceDictionary;
                 }
@@ -1241,7 +1241,7 @@ namespace GCS
                     }
                     catch
                     {
-                        MessageBox.Show(filePath.ToString());
+                        MessageBox.Show(filePath);
                         return false;
                     }
                 }
@@ -1311,7 +1311,7 @@ namespace GCS
             saveFileDialog.FilterIndex = 1;
             if (saveFileDialog.ShowDialog() == true)
             {
-                xmlDoct.Save(saveFileDialog.FileName.ToString());
+                xmlDoct.Save(saveFileDialog.FileName);
             }
         }
 
@@ -1447,7 +1447,7 @@ namespace GCS
             saveFileDialog.FilterIndex = 1;
             if (saveFileDialog.ShowDialog() == true)
             {
-                xmlDoct.Save(saveFileDialog.FileName.ToString());
+                xmlDoct.Save(saveFileDialog.FileName);
             }
         }
         /// <summary>
