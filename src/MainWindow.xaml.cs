@@ -805,20 +805,20 @@ namespace GCS
             }
             else
             {
-                List<MappingModel.WPTNode> l_test = mpModel.GetMappingWPT(WPTNodeList, mpViewModel.Altitude, mpViewModel.AirLine_Distance, mpViewModel.TakePhoto_Distance, mpViewModel.GuidePointDistance, mpViewModel.Angle, mpViewModel.HDistance, mpViewModel.VDistance, mpViewModel.Direction, 5);
+                List<MappingModel.WPTNode> mappingWPT = mpModel.GetMappingWPT(WPTNodeList, mpViewModel.Altitude, mpViewModel.AirLine_Distance, mpViewModel.TakePhoto_Distance, mpViewModel.GuidePointDistance, mpViewModel.Angle, mpViewModel.HDistance, mpViewModel.VDistance, mpViewModel.Direction, 5);
                 
                 // The editable list is cleared and refilled, so any hand-placed route is replaced
                 // by the survey route.
                 ViewModels.MainWindowViewModel.modify_current_wpt.Clear();
 
-                for (int i = 0; i < l_test.Count; i++)
+                for (int i = 0; i < mappingWPT.Count; i++)
                 {
                     GCSProtocol.gcsprotocol_wp wp = new GCSProtocol.gcsprotocol_wp();
                     wp.ID = i + 1;
-                    wp.Lat = l_test[i].Lat;
-                    wp.Lng = l_test[i].Lng;
-                    wp.Altitude = l_test[i].Altitude;
-                    wp.Act = l_test[i].Act;
+                    wp.Lat = mappingWPT[i].Lat;
+                    wp.Lng = mappingWPT[i].Lng;
+                    wp.Altitude = mappingWPT[i].Altitude;
+                    wp.Act = mappingWPT[i].Act;
                     ViewModels.MainWindowViewModel.modify_current_wpt.Add(wp);
                     ModifyWPT_To_WPT(ViewModels.MainWindowViewModel.modify_current_wpt, current_wpt);
                 }
@@ -829,15 +829,14 @@ namespace GCS
 
                 l_path.Clear();
 
-                foreach (GCSProtocol.gcsprotocol_wp test in current_wpt)
+                foreach (GCSProtocol.gcsprotocol_wp wp in current_wpt)
                 {
-                    GCSProtocol.gcsprotocol_wp test1 = test;
-                    node.Lat = test1.Lat;
-                    node.Lng = test1.Lng;
+                    node.Lat = wp.Lat;
+                    node.Lng = wp.Lng;
                     l_path.Add(node);
 
                     GMapMarker Marker = new GMapMarker(node);
-                    Marker.Shape = new CustomMarker.WayPointMarker(this, Marker, "custom position marker", test1.ID);
+                    Marker.Shape = new CustomMarker.WayPointMarker(this, Marker, "custom position marker", wp.ID);
                     Marker.Offset = new System.Windows.Point(-15, -15);
                     Marker.ZIndex = Int32.MaxValue;
                     MainMap.Markers.Add(Marker);
@@ -1219,7 +1218,7 @@ namespace GCS
             {
                 currentLang = sysCulture.Name;
             }
-            string currentPath = System.Environment.CurrentDirectory.ToString() + "\\";
+            string currentPath = System.Environment.CurrentDirectory + "\\";
             string filePath = "Resources/Languages/" + currentLang + ".xaml";
             string defaultFilePath = "Resources/Languages/en.xaml";
             try
@@ -1230,7 +1229,7 @@ namespace GCS
             {
                 try
                 {
-                    currentLang = sysCulture.TwoLetterISOLanguageName.ToString();
+                    currentLang = sysCulture.TwoLetterISOLanguageName;
                     filePath = "Resources/Languages/" + currentLang + ".xaml";
                     langRd = Application.LoadComponent(new Uri(filePath, UriKind.RelativeOrAbsolute)) as ResourceDictionary;
                 }
@@ -1242,7 +1241,7 @@ namespace GCS
                     }
                     catch
                     {
-                        MessageBox.Show(filePath.ToString());
+                        MessageBox.Show(filePath);
                         return false;
                     }
                 }
@@ -1293,15 +1292,15 @@ namespace GCS
         private void SaveTrack(object obj)
         {
             XmlDocument xmlDoct = new XmlDocument();
-            byte MapToExport__Flag = 0;
+            byte mapProvider = 0;
             if (MainMap.MapProvider == GMapProviders.GoogleChinaHybridMap)
-                MapToExport__Flag = 0;
+                mapProvider = 0;
             if (MainMap.MapProvider == GMapProviders.BingHybridMap)
-                MapToExport__Flag = 1;
+                mapProvider = 1;
             if (MainMap.MapProvider == GMapProviders.AMapStatelite)
-                MapToExport__Flag = 2;
+                mapProvider = 2;
 
-            xmlDoct = PathFly.SaveTrack(l_track, MainMap.Position.Lng, MainMap.Position.Lat, MainMap.Zoom, MapToExport__Flag);
+            xmlDoct = PathFly.SaveTrack(l_track, MainMap.Position.Lng, MainMap.Position.Lat, MainMap.Zoom, mapProvider);
             
 
 
@@ -1312,7 +1311,7 @@ namespace GCS
             saveFileDialog.FilterIndex = 1;
             if (saveFileDialog.ShowDialog() == true)
             {
-                xmlDoct.Save(saveFileDialog.FileName.ToString());
+                xmlDoct.Save(saveFileDialog.FileName);
             }
         }
 
@@ -1414,13 +1413,13 @@ namespace GCS
 
             XmlDocument xmlDoct = new XmlDocument();
 
-            byte MapToExport__Flag = 0;
+            byte mapProvider = 0;
             if (MainMap.MapProvider == GMapProviders.GoogleChinaHybridMap)
-                MapToExport__Flag = 0;
+                mapProvider = 0;
             if (MainMap.MapProvider == GMapProviders.BingHybridMap)
-                MapToExport__Flag = 1;
+                mapProvider = 1;
             if (MainMap.MapProvider == GMapProviders.AMapStatelite)
-                MapToExport__Flag = 2;
+                mapProvider = 2;
 
             ModifyWPT_To_WPT(ViewModels.MainWindowViewModel.modify_current_wpt, current_wpt);
 
@@ -1435,7 +1434,7 @@ namespace GCS
 
 
             current_wpt.AddFirst(emergencyPoint);
-            xmlDoct = GCSProtocol.WPT.ExprotWPT(current_wpt, MainMap.Position.Lng, MainMap.Position.Lat, MainMap.Zoom, MapToExport__Flag);
+            xmlDoct = GCSProtocol.WPT.ExprotWPT(current_wpt, MainMap.Position.Lng, MainMap.Position.Lat, MainMap.Zoom, mapProvider);
             current_wpt.Remove(emergencyPoint);
 
 
@@ -1448,7 +1447,7 @@ namespace GCS
             saveFileDialog.FilterIndex = 1;
             if (saveFileDialog.ShowDialog() == true)
             {
-                xmlDoct.Save(saveFileDialog.FileName.ToString());
+                xmlDoct.Save(saveFileDialog.FileName);
             }
         }
         /// <summary>
@@ -1552,14 +1551,14 @@ namespace GCS
             l_path.Clear();
             
 
-            foreach (GCSProtocol.gcsprotocol_wp test in current_wpt)
+            foreach (GCSProtocol.gcsprotocol_wp wp in current_wpt)
             {
-                node.Lat = test.Lat;
-                node.Lng = test.Lng;
+                node.Lat = wp.Lat;
+                node.Lng = wp.Lng;
                 l_path.Add(node);
 
                 GMapMarker Marker = new GMapMarker(node);
-                Marker.Shape = new CustomMarker.WayPointMarker(this, Marker, "custom position marker", test.ID);
+                Marker.Shape = new CustomMarker.WayPointMarker(this, Marker, "custom position marker", wp.ID);
                 Marker.Offset = new System.Windows.Point(-15, -15);
                 Marker.ZIndex = Int32.MaxValue;
                 MainMap.Markers.Add(Marker);
@@ -2136,7 +2135,6 @@ namespace GCS
 
             mwvm.MapLat = node.Lat;
             mwvm.MapLng = node.Lng;
-            GMapRoute route;
             //路点规划状态下函数
             if (WPDesign_Flag == 1)
             {
@@ -2151,9 +2149,8 @@ namespace GCS
                     l_path_temp.Add(l_path.Last());
                     l_path_temp.Add(node);
 
-                    route = new GMapRoute(l_path_temp);
-                    wpd_Route = route;
-                    MainMap.Markers.Add(route);
+                    wpd_Route = new GMapRoute(l_path_temp);
+                    MainMap.Markers.Add(wpd_Route);
                     l_path_temp.Clear();
                     if (l_pathCount != l_path.Count)
                         l_pathCount = l_path.Count;
@@ -2261,11 +2258,11 @@ namespace GCS
             Int32 cnt = 1;
             foreach (PointLatLng node in l_path)
             {
-                GMapMarker Marker_f = new GMapMarker(node);
-                Marker_f.Shape = new CustomMarker.WayPointMarker(this, Marker_f, "custom position marker", cnt++, true);
-                Marker_f.Offset = new System.Windows.Point(-15, -15);
-                Marker_f.ZIndex = Int32.MaxValue;
-                MainMap.Markers.Add(Marker_f);
+                GMapMarker Marker = new GMapMarker(node);
+                Marker.Shape = new CustomMarker.WayPointMarker(this, Marker, "custom position marker", cnt++, true);
+                Marker.Offset = new System.Windows.Point(-15, -15);
+                Marker.ZIndex = Int32.MaxValue;
+                MainMap.Markers.Add(Marker);
             }
             wpt_Route = new GMapRoute(l_path);
             MainMap.Markers.Add(wpt_Route);
