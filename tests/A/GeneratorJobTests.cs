@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests.A
 {
     /// <summary>
-    /// The generator jobs A2-A10, each run as the command line runs it, on a^n b^n where a grammar
+    /// The generator jobs, each run as the command line runs it, on a^n b^n where a grammar
     /// is given: $ -> aB, B -> b | $b.
     /// </summary>
     [Collection(RunFolder.Name)]

@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests.A
 {
     /// <summary>
-    /// A11-A16 through the window's own controls. File dialogs answer with the names a test queues
+    /// The window's jobs through its own controls. File dialogs answer with the names a test queues
     /// (null: the user cancels).
     /// </summary>
     [Collection(RunFolder.Name)]

@@ -11,7 +11,7 @@ namespace Tests.A
     public class LearnFromLineTests
     {
         /// <summary>
-        /// A1: a -p without a value and a -t without a file are skipped, the run goes on.
+        /// A -p without a value and a -t without a file are skipped, the run goes on.
         /// </summary>
         [Theory]
         [InlineData("GCS")]
@@ -50,7 +50,7 @@ namespace Tests.A
         }
 
         /// <summary>
-        /// A1: a line that does not open with a flag runs nothing; a -p naming no settings field is
+        /// A line that does not open with a flag runs nothing; a -p naming no settings field is
         /// skipped like a -p without a value.
         /// </summary>
         [Fact]
