@@ -46,11 +46,11 @@ namespace GCS.Generator
             producedWords = new Dictionary<Symbol, List<GeneratorSymbol>>();
             fillSymbolProducedWords();
 
-            List<string> neco = mCFG.rules.Select(getExampleForRule).ToList();
+            List<string> ruleExamples = mCFG.rules.Select(getExampleForRule).ToList();
 
             // A single rule with no example within the step budget makes the whole indicator
             // undefined, so NaN is returned instead of a partial sum.
-            if (neco.Where(example => example == null).Count() > 0)
+            if (ruleExamples.Where(example => example == null).Count() > 0)
             {
                 return double.NaN;
             }
@@ -58,16 +58,14 @@ namespace GCS.Generator
             // With s the sum of (2·length − 2) over all rule examples and T the terminal count,
             // the result is log2((s+1)^3 + (s+1)·T). For examples of lengths 3 and 2 with T = 2: s
             // = 6, so log2(343 + 14) ≈ 8.48.
-            double result = Math.Log(Math.Pow(neco.Select(example => 2 * example.Length - 2).Aggregate((a, b) => a + b) + 1, 3) + (neco.Select(example => 2 * example.Length - 2).Aggregate((a, b) => a + b) + 1) * mCFG.terminalSymbols.Count, 2);
-            
-            return result;
+            return Math.Log(Math.Pow(ruleExamples.Select(example => 2 * example.Length - 2).Aggregate((a, b) => a + b) + 1, 3) + (ruleExamples.Select(example => 2 * example.Length - 2).Aggregate((a, b) => a + b) + 1) * mCFG.terminalSymbols.Count, 2);
         }
 
         private void fillSymbolProducedWords()
         {
             foreach (var symbol in mCFG.nonTerminalSymbols)
             {
-                producedWords.Add((Symbol)symbol, LanguageTestSetGenerator.getProducedWordForSymbol(symbol, mCFG, true, 100));
+                producedWords.Add(symbol, LanguageTestSetGenerator.getProducedWordForSymbol(symbol, mCFG, true, LanguageTestSetGenerator.MAX_STEPS));
             }
         }
 
@@ -108,8 +106,7 @@ namespace GCS.Generator
                 {
                     List<GeneratorSymbol> list = new List<GeneratorSymbol>();
                     list.Add(example[i]);
-                    Tuple<List<GeneratorSymbol>, bool> a = new Tuple<List<GeneratorSymbol>, bool>(list, ruleOccured);
-                    exampleDivined.Add(a);
+                    exampleDivined.Add(new Tuple<List<GeneratorSymbol>, bool>(list, ruleOccured));
                 }
                 else
                 {
@@ -122,8 +119,7 @@ namespace GCS.Generator
                     }
                     foreach (var child in rules)
                     {
-                        Tuple<List<GeneratorSymbol>, bool> a = new Tuple<List<GeneratorSymbol>, bool>(child.getRightSymbols(), ruleOccured || child.Equals(rule));
-                        exampleDivined.Add(a);
+                        exampleDivined.Add(new Tuple<List<GeneratorSymbol>, bool>(child.getRightSymbols(), ruleOccured || child.Equals(rule)));
                     }
                 }
                 generatedWords.Add(exampleDivined);
@@ -149,13 +145,13 @@ namespace GCS.Generator
             {
                 // Forms that still contain nonterminals are expanded one level deeper, depth-first
                 // in combination order. The first success wins.
-                var nuCominations = combinations.Where(combination => combination.Item1.Where(symbol => symbol.isNonterminal()).Count() > 0).ToList();
-                foreach (var combDesc in nuCominations)
+                var unfinishedCombinations = combinations.Where(combination => combination.Item1.Where(symbol => symbol.isNonterminal()).Count() > 0).ToList();
+                foreach (var combDesc in unfinishedCombinations)
                 {
-                    var neco = examineChildren(combDesc.Item1, rule, combDesc.Item2, stepsLeft - 1);
-                    if (neco != null)
+                    var childExample = examineChildren(combDesc.Item1, rule, combDesc.Item2, stepsLeft - 1);
+                    if (childExample != null)
                     {
-                        return neco;
+                        return childExample;
                     }
                 }
             }
@@ -196,8 +192,7 @@ namespace GCS.Generator
                         ruleOccured |= subCombination.Item2;
 
 
-                        Tuple<List<GeneratorSymbol>, bool> ti = new Tuple<List<GeneratorSymbol>, bool>(combinationItem, ruleOccured);
-                        combinations.Add(ti);
+                        combinations.Add(new Tuple<List<GeneratorSymbol>, bool>(combinationItem, ruleOccured));
                     }
                 }
                 return combinations;
