@@ -19,13 +19,13 @@ namespace GCS.sGCS
         /// </summary>
         public static void NormalizeRules(sGCSGrammar grammar, Symbol left)
         {
-            double fitnessSum = 0;
+            double probabilitySum = 0;
             int count = 0;
             foreach (sRule rule in grammar.Rules)
             {
                 if (rule.Left == left)
                 {
-                    fitnessSum += rule.Probability;
+                    probabilitySum += rule.Probability;
                     count++;
                 }
             }
@@ -34,7 +34,7 @@ namespace GCS.sGCS
             {
                 if (rule.Left == left)
                 {
-                    rule.Probability = fitnessSum > 0 ? rule.Probability / fitnessSum : 1.0 / count;
+                    rule.Probability = probabilitySum > 0 ? rule.Probability / probabilitySum : 1.0 / count;
                 }
             }
         }
@@ -70,14 +70,14 @@ namespace GCS.sGCS
         {
             double fitnessSum = 0;
 
-            foreach (sRule well in grammar.Rules)
+            foreach (sRule rule in grammar.Rules)
             {
-                fitnessSum += well.Fitness;
+                fitnessSum += rule.Fitness;
             }
 
-            foreach (sRule well in grammar.Rules)
+            foreach (sRule rule in grammar.Rules)
             {
-                well.Probability = fitnessSum > 0 ? well.Fitness / fitnessSum : 0;
+                rule.Probability = fitnessSum > 0 ? rule.Fitness / fitnessSum : 0;
             }
 
             // Without this pass the probabilities would sum to 1 over the whole grammar rather

@@ -215,7 +215,7 @@ namespace GCS.sGCS.CYKPlus
                         Rule rule = null;
 
                         //Сумлінно визначаємо можливість повтореного виведення цього правила
-                        List<int> XElement = new List<int>();
+                        List<int> splits = new List<int>();
                         // Collects the split points where both sub-cells hold at least one symbol,
                         // so the new rule has something to combine.
                         for (int k = 0; k < x; k++)
@@ -223,13 +223,13 @@ namespace GCS.sGCS.CYKPlus
                             List<Symbol> sym1 = GetCellSymbols(k, y);
                             List<Symbol> sym2 = GetCellSymbols(x - k - 1, y + k + 1);
                             if (sym1.Count > 0 && sym2.Count > 0)
-                                XElement.Add(k);
+                                splits.Add(k);
                         }
-                        if (XElement.Count > 0)
+                        if (splits.Count > 0)
                         {
-                            int XElementIdx = Utils.randomInteger(XElement.Count);
-                            List<Symbol> syms1 = GetCellSymbols(XElement[XElementIdx], y);
-                            List<Symbol> syms2 = GetCellSymbols(x - XElement[XElementIdx] - 1, y + XElement[XElementIdx] + 1);
+                            int splitIdx = Utils.randomInteger(splits.Count);
+                            List<Symbol> syms1 = GetCellSymbols(splits[splitIdx], y);
+                            List<Symbol> syms2 = GetCellSymbols(x - splits[splitIdx] - 1, y + splits[splitIdx] + 1);
                             int s1Random = Utils.randomInteger(syms1.Count);
                             int s2Random = Utils.randomInteger(syms2.Count);
 
@@ -249,9 +249,9 @@ namespace GCS.sGCS.CYKPlus
                             if (rule != null)
                             {
                                 rule.TmpUsed = true;
-                                RulesTable[x, y].Add(new CellRule(rule, new Coordinates(XElement[XElementIdx], y), new Coordinates(x - XElement[XElementIdx] - 1, y + XElement[XElementIdx] + 1)));
+                                RulesTable[x, y].Add(new CellRule(rule, new Coordinates(splits[splitIdx], y), new Coordinates(x - splits[splitIdx] - 1, y + splits[splitIdx] + 1)));
 
-                                calcCell(XElement[XElementIdx], y, (x - XElement[XElementIdx] - 1), (y + XElement[XElementIdx] + 1), x, y, rule);
+                                calcCell(splits[splitIdx], y, (x - splits[splitIdx] - 1), (y + splits[splitIdx] + 1), x, y, rule);
                             }
                         }
 
