@@ -239,34 +239,34 @@ namespace GCS.fGCS
                         List<int> applicables = new List<int>();
                         for (int j = 0; j < len; j++)
                         {
-                            List<Symbol> list1 = this.GetCellSymbols(j, i);
-                            List<Symbol> list2 = this.GetCellSymbols(len - j - 1, i + j + 1);
+                            List<Symbol> leftCellSymbols = this.GetCellSymbols(j, i);
+                            List<Symbol> rightCellSymbols = this.GetCellSymbols(len - j - 1, i + j + 1);
 
-                            if ((list1.Count > 0) &&
-                                (list2.Count > 0))
+                            if ((leftCellSymbols.Count > 0) &&
+                                (rightCellSymbols.Count > 0))
                                 applicables.Add(j);
                         }
 
                         if (applicables.Count > 0)
                         {
                             int covJIdx = Utils.randomInteger(applicables.Count);
-                            List<Symbol> list1 = this.GetCellSymbols(applicables[covJIdx], i);
-                            List<Symbol> list2 = this.GetCellSymbols(len - applicables[covJIdx] - 1, i + applicables[covJIdx] + 1);
+                            List<Symbol> leftCellSymbols = this.GetCellSymbols(applicables[covJIdx], i);
+                            List<Symbol> rightCellSymbols = this.GetCellSymbols(len - applicables[covJIdx] - 1, i + applicables[covJIdx] + 1);
 
-                            int idx1 = Utils.randomInteger(list1.Count);
-                            int idx2 = Utils.randomInteger(list2.Count);
+                            int idx1 = Utils.randomInteger(leftCellSymbols.Count);
+                            int idx2 = Utils.randomInteger(rightCellSymbols.Count);
 
                             if (len != sequence.Length - 1)
                             {
                                 // If the dice roll fails, this continue skips to the next start
                                 // position, so that cell gets no rule.
                                 if (Utils.throwADice(settings.agressiveCoveringProbability))
-                                    tmpRule = covering.AggressiveCovering(grammar, list1[idx1], list2[idx2]);
+                                    tmpRule = covering.AggressiveCovering(grammar, leftCellSymbols[idx1], rightCellSymbols[idx2]);
                                 else
                                     continue;
                             }
                             else if (settings.isFullCoveringAllowed)
-                                tmpRule = covering.FinalCovering(grammar, list1[idx1], list2[idx2]);
+                                tmpRule = covering.FinalCovering(grammar, leftCellSymbols[idx1], rightCellSymbols[idx2]);
 
                             if (tmpRule != null)
                             {
