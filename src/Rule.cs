@@ -44,10 +44,10 @@ namespace GCS
         /// </summary>
         public Rule(String StringToParse, List<Symbol> symbols)
         {
-            Symbol[] params_ = symbolsFromParsedRule(StringToParse, symbols);
-            left = params_[0];
-            right1 = params_[1];
-            right2 = params_[2];
+            Symbol[] parsedSymbols = symbolsFromParsedRule(StringToParse, symbols);
+            left = parsedSymbols[0];
+            right1 = parsedSymbols[1];
+            right2 = parsedSymbols[2];
             basicInit();
         }
 		

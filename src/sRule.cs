@@ -36,17 +36,17 @@ namespace GCS
          /// </summary>
          public sRule(String StringToParse, List<Symbol> symbols)
         {
-            Symbol[] params_ = symbolsFromParsedRule(StringToParse, symbols);
-            left = params_[0];
-            right1 = params_[1];
-            right2 = params_[2];
+            Symbol[] parsedSymbols = symbolsFromParsedRule(StringToParse, symbols);
+            left = parsedSymbols[0];
+            right1 = parsedSymbols[1];
+            right2 = parsedSymbols[2];
             String[] parts = StringToParse.Split(' ');
             if (parts.Length > 1)
             {
-                String[] badParts = parts[1].Split('=');
+                String[] probabilityParts = parts[1].Split('=');
                 // double.Parse uses the current culture, so the decimal separator has to match the
                 // one used by saveToFileString.
-                probability = double.Parse(badParts[1]);
+                probability = double.Parse(probabilityParts[1]);
             }
             else
                 probability = 0.5;

@@ -113,10 +113,10 @@ namespace GCS.fGCS
 
         public fRule(string StringToParse, List<Symbol> symbols)
         {
-            Symbol[] symbolables = symbolsFromParsedRule(StringToParse, symbols);
-            this.left = symbolables[0];
-            this.right1 = symbolables[1];
-            this.right2 = symbolables[2];
+            Symbol[] parsedSymbols = symbolsFromParsedRule(StringToParse, symbols);
+            this.left = parsedSymbols[0];
+            this.right1 = parsedSymbols[1];
+            this.right2 = parsedSymbols[2];
 
             // Expects the form saved by saveToFileString; the second space-separated token is
             // split on '=' and its right side parsed as the membership.
