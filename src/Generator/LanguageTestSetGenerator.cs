@@ -192,7 +192,7 @@ namespace GCS.Generator
         {
             foreach (var rule in mCFG.rules)
             {
-                generateLinearRulesForRule((GeneratorRule)rule);
+                generateLinearRulesForRule(rule);
             }
         }
 
@@ -332,34 +332,34 @@ namespace GCS.Generator
                 {
                     for (int k = -1; k < linearCFG.Count; k++)
                     {
-                        GeneratorRule a1 = i != -1 ? linearCFG[i] : null;
-                        GeneratorRule a2 = j != -1 ? linearCFG[j] : null;
-                        GeneratorRule a3 = k != -1 ? linearCFG[k] : null;
+                        GeneratorRule firstRule = i != -1 ? linearCFG[i] : null;
+                        GeneratorRule secondRule = j != -1 ? linearCFG[j] : null;
+                        GeneratorRule thirdRule = k != -1 ? linearCFG[k] : null;
 
                         // The three checks keep the rules in a candidate pairwise distinct,
                         // comparing them by reference.
-                        if (a1 != null && a2 != null && a1 == a2)
+                        if (firstRule != null && secondRule != null && firstRule == secondRule)
                         {
                             continue;
                         }
 
-                        if (a1 != null && a3 != null && a1 == a3)
+                        if (firstRule != null && thirdRule != null && firstRule == thirdRule)
                         {
                             continue;
                         }
 
-                        if (a3 != null && a2 != null && a3 == a2)
+                        if (thirdRule != null && secondRule != null && thirdRule == secondRule)
                         {
                             continue;
                         }
 
 
                         List<GeneratorRule> possiblePath = new List<GeneratorRule>();
-                        possiblePath.Add(a1);
-                        if (a2 != null)
-                            possiblePath.Add(a2);
-                        if (a3 != null)
-                            possiblePath.Add(a3);
+                        possiblePath.Add(firstRule);
+                        if (secondRule != null)
+                            possiblePath.Add(secondRule);
+                        if (thirdRule != null)
+                            possiblePath.Add(thirdRule);
                         pathsFromLAtoRA.Add(possiblePath);
 
                         // With no second rule, the one-rule candidate is added once. Without this
@@ -468,18 +468,18 @@ namespace GCS.Generator
             if (path == null || path.Count == 0)
                 return null;
 
-            List<GeneratorSymbol> path2 = new List<GeneratorSymbol>();
-            path2.Add(from);
+            List<GeneratorSymbol> vertexPath = new List<GeneratorSymbol>();
+            vertexPath.Add(from);
             for (int i = path.Count - 1; i >= 0; i--)
             {
-                path2.Add(path[i]);
+                vertexPath.Add(path[i]);
             }
 
 
             List<GeneratorRule> rulesInOrder = new List<GeneratorRule>();
-            for (int i = 0; i < path2.Count - 1; i++)
+            for (int i = 0; i < vertexPath.Count - 1; i++)
             {
-                var rulesToInsert = getLinearRulesWithLeftAndRight(path2[i], path2[i + 1]);
+                var rulesToInsert = getLinearRulesWithLeftAndRight(vertexPath[i], vertexPath[i + 1]);
 
                 if (rulesToInsert.Count == 0)
                     return null;
