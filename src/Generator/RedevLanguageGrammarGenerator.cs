@@ -402,7 +402,7 @@ namespace GCS.Generator
 
             // This is the minimum number of nonterminals. With y=1, t=1 and the other counts 0, it
             // gives ceil(1+0+0+0)=1.
-            rndSentenceLength = (int)Math.Ceiling((((double)y) / Math.Pow(tSymbols, 2)) + Math.Sqrt(x / Math.Pow(tSymbols, 2)) + Math.Sqrt(Convert.ToDouble(z) / (2.0 * tSymbols)) + Math.Pow(w, 1.0 / 3));
+            rndSentenceLength = (int)Math.Ceiling((y / Math.Pow(tSymbols, 2)) + Math.Sqrt(x / Math.Pow(tSymbols, 2)) + Math.Sqrt(z / (2.0 * tSymbols)) + Math.Pow(w, 1.0 / 3));
 
             maxNTSymbols = 0;
             // When there are few branch rules compared to terminal-only rules, the nonterminal cap
@@ -509,7 +509,7 @@ namespace GCS.Generator
             parenthesisWithSchemas.Clear();
             branchSchemas.Clear();
 
-            List<SymbolType> iter1 = new List<SymbolType>() { SymbolType.stTerminal, SymbolType.stNonterminal }; ;
+            List<SymbolType> iter1 = new List<SymbolType>() { SymbolType.stTerminal, SymbolType.stNonterminal };
             List<SymbolType> iter2 = new List<SymbolType>() { SymbolType.stNonterminal , SymbolType.stTerminal};
             iterativeSchemas.Add(iter1);
             iterativeSchemas.Add(iter2);
@@ -639,7 +639,7 @@ namespace GCS.Generator
             // When every combination of the current symbols is already used by a rule of this
             // kind, the new rule must bring in at least one new symbol, or it would be a
             // duplicate.
-            bool doesntHaveNonTerminalsYet = variantsCount == existingRules.Count;
+            bool needsNewSymbol = variantsCount == existingRules.Count;
             bool allowedToCreateNT = !notAllowedToCreateNT(terminalRule);
             bool allowedToCreateT = !notAllowedToCreateT();
 
@@ -650,7 +650,7 @@ namespace GCS.Generator
                 List<List<SymbolType>> filteredVariants = new List<List<SymbolType>>();
                 // When only new terminals can be made, the choice is limited to schemas with a
                 // terminal slot, where a new symbol can go.
-                if (doesntHaveNonTerminalsYet && !allowedToCreateNT && allowedToCreateT)
+                if (needsNewSymbol && !allowedToCreateNT && allowedToCreateT)
                 {
                     filteredVariants = ruleSchemas.Where(variant => variant.Contains(SymbolType.stTerminal)).ToList();
                 }
@@ -660,7 +660,7 @@ namespace GCS.Generator
                 // This is the number of new symbols still allowed in this rule: one for the left
                 // side when a nonterminal may be created, and one for each terminal slot when a
                 // terminal may be created.
-                int terminalsNecessary = (allowedToCreateNT ? 1 : 0)
+                int newSymbolsAllowed = (allowedToCreateNT ? 1 : 0)
                                        + (allowedToCreateT ? variant.Where(symbol => symbol == SymbolType.stTerminal).Count() : 0);
 
                 GeneratorSymbol left;
@@ -674,14 +674,14 @@ namespace GCS.Generator
                 // When a new symbol is required and a nonterminal is the only or last option, a
                 // fresh left side is created, and the previous newest nonterminal is put on the
                 // right side.
-                if (doesntHaveNonTerminalsYet && allowedToCreateNT && (!allowedToCreateT || terminalsNecessary == 1))
+                if (needsNewSymbol && allowedToCreateNT && (!allowedToCreateT || newSymbolsAllowed == 1))
                 {
                     hanging = lastlyAdded;
                     left = createNewNonTerminal();
                     attahedHangingToLeft = true;
                     usedHanging = true;
-                    terminalsNecessary -= 1;
-                    doesntHaveNonTerminalsYet = false;
+                    newSymbolsAllowed -= 1;
+                    needsNewSymbol = false;
                 }
 
                 else if (allowedToCreateNT)
@@ -693,8 +693,8 @@ namespace GCS.Generator
                     {
                         attahedHangingToLeft = true;
                         usedHanging = true;
-                        doesntHaveNonTerminalsYet = false;
-                        terminalsNecessary -= 1;
+                        needsNewSymbol = false;
+                        newSymbolsAllowed -= 1;
                     }
                     else hanging = null;
                 }
@@ -733,25 +733,25 @@ namespace GCS.Generator
                     {
                         // With no new terminal allowed, an existing one is reused. This requires
                         // at least one terminal to exist already.
-                        if (!allowedToCreateT || terminalsNecessary == 0)
+                        if (!allowedToCreateT || newSymbolsAllowed == 0)
                         {
                             symbols.Add(poolTernimal());
                         }
-                        else if (doesntHaveNonTerminalsYet && terminalsNecessary == 1)
+                        else if (needsNewSymbol && newSymbolsAllowed == 1)
                         {
                             symbols.Add(createNewTerminal());
-                            terminalsNecessary -= 1;
+                            newSymbolsAllowed -= 1;
                             allowedToCreateT = !notAllowedToCreateT();
-                            doesntHaveNonTerminalsYet = false;
+                            needsNewSymbol = false;
                         }
-                        else if (terminalsNecessary > 0)
+                        else if (newSymbolsAllowed > 0)
                         {
                             var newOrPooled = getTerminal();
                             symbols.Add(newOrPooled.Item1);
                             if (newOrPooled.Item2)
                             {
-                                terminalsNecessary -= 1;
-                                doesntHaveNonTerminalsYet = false;
+                                newSymbolsAllowed -= 1;
+                                needsNewSymbol = false;
                                 allowedToCreateT = !notAllowedToCreateT();
                             }
                         }
@@ -816,7 +816,7 @@ namespace GCS.Generator
         private GeneratorSymbol createNewTerminal()
         {
             // Terminals are named in sequence from 'a'.
-            GeneratorSymbol result = new GeneratorSymbol((char)lastTerminalSymbol, SymbolType.stTerminal);
+            GeneratorSymbol result = new GeneratorSymbol(lastTerminalSymbol, SymbolType.stTerminal);
             mCFG.terminalSymbols.Add(result);
             lastTerminalSymbol++;
             return result;
@@ -826,7 +826,7 @@ namespace GCS.Generator
         {
             // Nonterminals are named in sequence from 'A'. Each new one becomes lastlyAdded, which
             // later rules attach and polishGrammar turns into the start symbol.
-            GeneratorSymbol result = new GeneratorSymbol((char)lastNonTerminalSymbol, SymbolType.stNonterminal);
+            GeneratorSymbol result = new GeneratorSymbol(lastNonTerminalSymbol, SymbolType.stNonterminal);
             lastlyAdded = result;
             mCFG.nonTerminalSymbols.Add(result);
             lastNonTerminalSymbol++;
@@ -880,8 +880,8 @@ namespace GCS.Generator
         /// </summary>
         private Tuple<GeneratorSymbol, bool> getTerminal()
         {
-            double max = ((double)(mCFG.terminalSymbols.Count) + ((mTSymbols - mCFG.terminalSymbols.Count) * NEW_COEF)) / mTSymbols;
-            if (Utils.randomDouble(mTSymbols) + NEW_COEF < (double)(mCFG.terminalSymbols.Count) / max)
+            double max = (mCFG.terminalSymbols.Count + ((mTSymbols - mCFG.terminalSymbols.Count) * NEW_COEF)) / mTSymbols;
+            if (Utils.randomDouble(mTSymbols) + NEW_COEF < mCFG.terminalSymbols.Count / max)
             {
                 return new Tuple<GeneratorSymbol, bool>(poolTernimal(), false);
             }
@@ -892,8 +892,8 @@ namespace GCS.Generator
         /// </summary>
         private Tuple<GeneratorSymbol, bool> getNonTerminal()
         {
-            double max = ((double)(mCFG.nonTerminalSymbols.Count) + ((mNTermSymbols - mCFG.nonTerminalSymbols.Count) * NEW_COEF)) / mNTermSymbols;
-            if (Utils.randomDouble(mNTermSymbols) + NEW_COEF < (double)(mCFG.nonTerminalSymbols.Count) / max)
+            double max = (mCFG.nonTerminalSymbols.Count + ((mNTermSymbols - mCFG.nonTerminalSymbols.Count) * NEW_COEF)) / mNTermSymbols;
+            if (Utils.randomDouble(mNTermSymbols) + NEW_COEF < mCFG.nonTerminalSymbols.Count / max)
             {
                 return new Tuple<GeneratorSymbol, bool>(poolNonternimal(), false);
             }
@@ -942,27 +942,27 @@ namespace GCS.Generator
                 }
             }
 
-            List<char> so = new List<char>();
-            List<char> sno = new List<char>();
+            List<char> terminalChars = new List<char>();
+            List<char> nonTerminalChars = new List<char>();
             List<GeneratorSymbol> terminalSymbol = new List<GeneratorSymbol>();
             List<GeneratorSymbol> nonTerminalSymbol = new List<GeneratorSymbol>();
             GeneratorSymbol startS = null;
-            so.AddRange(terminalSymbols);
-            sno.AddRange(nonTerminalSymbols);
-            for (int i = 0; i < so.Count; ++i)
+            terminalChars.AddRange(terminalSymbols);
+            nonTerminalChars.AddRange(nonTerminalSymbols);
+            for (int i = 0; i < terminalChars.Count; ++i)
             {               
-                terminalSymbol.Add(new GeneratorSymbol(so[i], SymbolType.stTerminal));
+                terminalSymbol.Add(new GeneratorSymbol(terminalChars[i], SymbolType.stTerminal));
             }
-            for (int i = 0; i < sno.Count; ++i)
+            for (int i = 0; i < nonTerminalChars.Count; ++i)
             {              
-                nonTerminalSymbol.Add(new GeneratorSymbol(sno[i], SymbolType.stNonterminal));
+                nonTerminalSymbol.Add(new GeneratorSymbol(nonTerminalChars[i], SymbolType.stNonterminal));
             }
             // '$' is added to the end of the nonterminal lists, so the IndexOf lookups below
             // return startS for it on the right side.
             if (start.HasValue)
             {
                 startS = new GeneratorSymbol(start.Value, SymbolType.stStart);
-                sno.Add(start.Value);
+                nonTerminalChars.Add(start.Value);
                 nonTerminalSymbol.Add(startS);
             }
 
@@ -973,14 +973,14 @@ namespace GCS.Generator
                 GeneratorSymbol left;
                 List<GeneratorSymbol> right = new List<GeneratorSymbol>();
                 if (leftSymbols[i].Equals(start)) left = startS;
-                else left = nonTerminalSymbol[sno.IndexOf(leftSymbols[i])];
+                else left = nonTerminalSymbol[nonTerminalChars.IndexOf(leftSymbols[i])];
                 for(int j = 0; j < rightSides[i].Length; ++j)
                 {
                     // Nonterminals and '$' are checked first. Anything else is treated as a
                     // terminal.
-                    int fromNTs = sno.IndexOf(rightSides[i][j]);
+                    int fromNTs = nonTerminalChars.IndexOf(rightSides[i][j]);
                     if (fromNTs != -1) right.Add(nonTerminalSymbol[fromNTs]);
-                    else right.Add(terminalSymbol[so.IndexOf(rightSides[i][j])]);
+                    else right.Add(terminalSymbol[terminalChars.IndexOf(rightSides[i][j])]);
                 }
                 rules.Add(new GenericRule(left, right));
             }
