@@ -65,12 +65,12 @@ namespace GCS.Generator
             public bool Equals(GeneratorRule s)
             {
                 if (!s.mLeft.Equals(mLeft)) return false;
-                List<GeneratorSymbol> oUpperSymbols = s.getRightSymbols();
-                List<GeneratorSymbol> nRightSymbols = getRightSymbols();
-                if (oUpperSymbols.Count != nRightSymbols.Count) return false;
-                for (int i = 0; i < oUpperSymbols.Count; ++i)
+                List<GeneratorSymbol> otherRightSymbols = s.getRightSymbols();
+                List<GeneratorSymbol> myRightSymbols = getRightSymbols();
+                if (otherRightSymbols.Count != myRightSymbols.Count) return false;
+                for (int i = 0; i < otherRightSymbols.Count; ++i)
                 {
-                    if (!oUpperSymbols[i].Equals(nRightSymbols[i])) return false;
+                    if (!otherRightSymbols[i].Equals(myRightSymbols[i])) return false;
                 }
                 return true;
             }
@@ -500,10 +500,10 @@ namespace GCS.Generator
             // Because NEW_COEF is 1.0, this always evaluates to 1, so the test below compares
             // against the current count. For example, with 3 terminals, an existing one is reused
             // when randomDouble(mTSymbols) + 1 < 3.
-            double shouldGenerate = (double)(mCFG.terminalSymbols.Count + (mTSymbols - mCFG.terminalSymbols.Count) * NEW_COEF) / (mTSymbols);
+            double shouldGenerate = (mCFG.terminalSymbols.Count + (mTSymbols - mCFG.terminalSymbols.Count) * NEW_COEF) / (mTSymbols);
 
 
-            if ((Utils.randomDouble(mTSymbols) + NEW_COEF) < (double)mCFG.terminalSymbols.Count / shouldGenerate)
+            if ((Utils.randomDouble(mTSymbols) + NEW_COEF) < mCFG.terminalSymbols.Count / shouldGenerate)
             {
                 return mCFG.terminalSymbols[Utils.randomInteger(mCFG.terminalSymbols.Count)];
             }
@@ -520,9 +520,9 @@ namespace GCS.Generator
             // The same arithmetic applies here. Note that the count includes the start symbol
             // added at the beginning of generateLanguage, so $ can be picked and reused as a
             // right-hand nonterminal.
-            double shouldGenerate = (double)(mCFG.nonTerminalSymbols.Count + (mNTermSymbols - mCFG.nonTerminalSymbols.Count) * NEW_COEF) / (mNTermSymbols);
+            double shouldGenerate = (mCFG.nonTerminalSymbols.Count + (mNTermSymbols - mCFG.nonTerminalSymbols.Count) * NEW_COEF) / (mNTermSymbols);
 
-            if ((Utils.randomDouble(mNTermSymbols) + NEW_COEF) < (double)mCFG.nonTerminalSymbols.Count / shouldGenerate)
+            if ((Utils.randomDouble(mNTermSymbols) + NEW_COEF) < mCFG.nonTerminalSymbols.Count / shouldGenerate)
             {
                 return mCFG.nonTerminalSymbols[Utils.randomInteger(mCFG.nonTerminalSymbols.Count)];
             }
@@ -673,8 +673,7 @@ namespace GCS.Generator
 
         private GeneratorSymbol createtStartSymbol()
         {
-            GeneratorSymbol s = new GeneratorSymbol('$', SymbolType.stStart);
-            return s;
+            return new GeneratorSymbol('$', SymbolType.stStart);
         }
 
         private void refreshState()
