@@ -1,4 +1,5 @@
 using GCS.GCSBase;
+using GCS.General;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -56,7 +57,7 @@ namespace GCS.GCSBase
                     SymbolType symbolType = SymbolType.stNonterminal;
                     // '$' marks the start symbol, a lowercase letter marks a terminal, and
                     // anything else is a nonterminal.
-                    if (symbolChar == '$')
+                    if (symbolChar == Consts.START_SYMBOL)
                         symbolType = SymbolType.stStart;
                     else if (char.IsLower(symbolChar))
                         symbolType = SymbolType.stTerminal;

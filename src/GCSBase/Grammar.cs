@@ -4,6 +4,7 @@ using System.Linq;
 using GCS.InputData;
 using System.Collections.Generic;
 using GCS.Visualisation;
+using GCS.General;
 
 namespace GCS.GCSBase
 {
@@ -534,7 +535,7 @@ namespace GCS.GCSBase
                 generateTerminalSymbolsFromDataSet(data);
 
             //Add start symbol
-            Symbol startSymbol = new Symbol('$', SymbolType.stStart);
+            Symbol startSymbol = new Symbol(Consts.START_SYMBOL, SymbolType.stStart);
             nonterminalSymbols.Add(startSymbol);
             symbols.Add(startSymbol);
 

@@ -1,4 +1,5 @@
 using GCS.GCSBase.Helpers;
+using GCS.General;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -673,7 +674,7 @@ namespace GCS.Generator
 
         private GeneratorSymbol createtStartSymbol()
         {
-            return new GeneratorSymbol('$', SymbolType.stStart);
+            return new GeneratorSymbol(Consts.START_SYMBOL, SymbolType.stStart);
         }
 
         private void refreshState()
@@ -1027,7 +1028,7 @@ namespace GCS.Generator
                 // Empty entries are dropped, so "A*" gives a single side and is skipped.
                 string[] sides = s.Trim().Split(new string[] { "*" }, StringSplitOptions.RemoveEmptyEntries);
                 if (sides.Length != 2) continue;
-                if (sides[0].Length != 1 || !(sides[0][0] == '$' || Char.IsUpper(sides[0][0]))) continue;
+                if (sides[0].Length != 1 || !(sides[0][0] == Consts.START_SYMBOL || Char.IsUpper(sides[0][0]))) continue;
                 leftSides.Add(sides[0][0]);
                 rightSides.Add(sides[1]);
             }
@@ -1044,7 +1045,7 @@ namespace GCS.Generator
                 {
                     // '$' is the start symbol, uppercase letters are nonterminals, and lowercase
                     // letters are terminals.
-                    if (c.Equals('$'))
+                    if (c.Equals(Consts.START_SYMBOL))
                         startSymbol = c;
                     else if (Char.IsUpper(c))
                         nonTerminalCharList.Add(c);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GCS.GCSBase.Helpers;
+using GCS.General;
 
 namespace GCS.Generator
 {
@@ -592,7 +593,7 @@ namespace GCS.Generator
         private void polishGrammar()
         {
             lastlyAdded.Type = SymbolType.stStart;
-            lastlyAdded.Value = '$';
+            lastlyAdded.Value = Consts.START_SYMBOL;
             mCFG.startSymbol = lastlyAdded;
         }
 
@@ -917,7 +918,7 @@ namespace GCS.Generator
             {
                 string[] leftAndRight = rule.Trim().Split(new string[] { "*" }, StringSplitOptions.RemoveEmptyEntries);
                 if (leftAndRight.Length != 2) continue;
-                if (leftAndRight[0].Length != 1 || !(leftAndRight[0][0] == '$' || char.IsUpper(leftAndRight[0][0]))) continue;
+                if (leftAndRight[0].Length != 1 || !(leftAndRight[0][0] == Consts.START_SYMBOL || char.IsUpper(leftAndRight[0][0]))) continue;
                 leftSymbols.Add(leftAndRight[0][0]);
                 rightSides.Add(leftAndRight[1]);
             }
@@ -936,7 +937,7 @@ namespace GCS.Generator
                     // Characters that are neither '$' nor a letter are not recorded as symbols, so
                     // a right side must contain only those three kinds of character for the
                     // lookups below to find them.
-                    if (symbol.Equals('$')) start = symbol;
+                    if (symbol.Equals(Consts.START_SYMBOL)) start = symbol;
                     else if (char.IsLower(symbol)) terminalSymbols.Add(symbol);
                     else if (char.IsUpper(symbol)) nonTerminalSymbols.Add(symbol);
                 }
