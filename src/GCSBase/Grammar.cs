@@ -343,7 +343,7 @@ namespace GCS.GCSBase
                     usedRules.Add(rule);
                 }
 
-            bool flag;
+            bool setsGrew;
 
             do
             {
@@ -369,9 +369,9 @@ namespace GCS.GCSBase
                         symbolsInUsedRules.Add(rule.Right2);
                     }
 
-                flag = ((symbolsInUsedRules.Count != symbolsLastCount) || (usedRules.Count != rulesLastCount));
+                setsGrew = ((symbolsInUsedRules.Count != symbolsLastCount) || (usedRules.Count != rulesLastCount));
 
-            } while (flag);
+            } while (setsGrew);
 
 
             //Remove all rules that are not selected as UsedRules
@@ -438,9 +438,9 @@ namespace GCS.GCSBase
                         symbolsInUsedRules.Add(rule.Right2);
                     }
 
-                flag = ((symbolsInUsedRules.Count != symbolsLastCount) || (usedRules.Count != rulesLastCount));
+                setsGrew = ((symbolsInUsedRules.Count != symbolsLastCount) || (usedRules.Count != rulesLastCount));
 
-            } while (flag);
+            } while (setsGrew);
 
             //Remove all rules that are not selected as UsedRules
             foreach (Rule rule in Rules)

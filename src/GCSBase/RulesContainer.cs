@@ -196,9 +196,9 @@ namespace GCS.GCSBase
                 } else
                 if (settings.crowdingType == CrowdingType.Simplified)
                 {
-                    Rule m = getRuleToRemoveByReversedRoulette();
-                    if (iteration != null) iteration.removeCrowdingRule(m);
-                    removeRule(m);
+                    Rule ruleToRemove = getRuleToRemoveByReversedRoulette();
+                    if (iteration != null) iteration.removeCrowdingRule(ruleToRemove);
+                    removeRule(ruleToRemove);
                 }
 
                 // With a crowdingType other than Standard or Simplified nothing is evicted, so the

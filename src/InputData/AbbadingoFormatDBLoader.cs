@@ -50,16 +50,16 @@ namespace GCS.InputData
             {
                 TestExample ex = new TestExample();
                 line = reader.ReadLine();
-                string[] elems2 = line.Split(' ');
+                string[] rowElems = line.Split(' ');
                 // Only a label of exactly "1" is positive, so any other label counts as negative.
-                ex.Positive = elems2[0].Equals("1");
+                ex.Positive = rowElems[0].Equals("1");
                 ex.Sequence = "";
 
                 // The symbols are joined without separators, so each token has to be a single
                 // character for the parser.
-                for (int j = 2; j < elems2.Length; j++)
+                for (int j = 2; j < rowElems.Length; j++)
                 {
-                    ex.Sequence += elems2[j];
+                    ex.Sequence += rowElems[j];
                 }
                 ex.Sequence = ex.Sequence.ToLower();
 

@@ -29,9 +29,7 @@ namespace GCS.InputData
         /// </summary>
         private string modifyValue(string value)
         {
-            string res = value;
-            res = res.Replace("\"", "").Replace("/", "").Trim().ToLower();
-            return res;
+            return value.Replace("\"", "").Replace("/", "").Trim().ToLower();
         }
 
         public AmyloidDBLoader()
