@@ -486,8 +486,8 @@ namespace GCS.General
                     {
                         double omphalosIndicator = new OmphalosIndicator(cnfGrammar).getOmphalosIndicator();
                         String saveFileId = FileUtils.getDateRandFileComponent();
-                        VisGenerator visGeneratornew = new VisGenerator();
-                        string report = visGeneratornew.getGenerationReport(generatedCfg, cnfGrammar, omphalosIndicator, generatedTestsetDatas, REPORT_URL_PREFIX + saveFileId);
+                        VisGenerator visGenerator = new VisGenerator();
+                        string report = visGenerator.getGenerationReport(generatedCfg, cnfGrammar, omphalosIndicator, generatedTestsetDatas, REPORT_URL_PREFIX + saveFileId);
                         FileUtils.createDict(SAVE_DIR);
                         FileUtils.saveToFile(SAVE_DIR + "/" + saveFileId + SAVED_GEN_EXT, report);
                         Console.WriteLine(report);
@@ -592,9 +592,9 @@ namespace GCS.General
                 {
                     this.gcsController.getGCS().setTestData(data);
                     Result result = this.gcsController.getGCS().process(true);
-                    VisGenerator visGeneratornew = new VisGenerator();
+                    VisGenerator visGenerator = new VisGenerator();
                     result.LearningSetName = this.gcsController.getGCS().getTestData().getName();
-                    String report = visGeneratornew.saveViz(this.gcsController.getGCS().GetType(), result);
+                    String report = visGenerator.saveViz(this.gcsController.getGCS().GetType(), result);
                     resultsList.Add(result);
 
                     reports.Add(report);
@@ -647,7 +647,7 @@ namespace GCS.General
 
         private string getStringForCSV()
         {
-            string inputTest = "";
+            string csvLine = "";
             string settingsToWrite = "";
             string inputSetsToWrite = "";
             string reportsToWrite = "";
@@ -677,15 +677,15 @@ namespace GCS.General
             settingsPath = settingsPath != null ? Path.GetFileName(settingsPath) : "Default";
             testSetToWrite = testSet != null ? Path.GetFileName(testSet) : "Learning Set";
 
-            inputTest += selectedAlg + ";" + settingsPath + ";"
+            csvLine += selectedAlg + ";" + settingsPath + ";"
                 + settingsToWrite + ";" + inputSetsToWrite + ";" + testSetToWrite + ";" +
                 finalResults.truePositive + ";" + finalResults.trueNegative + ";" +
                 finalResults.falsePositive + ";" + finalResults.falseNegative + ";" +
                 finalResults.sensitivity + ";" + finalResults.specificity +";" + finalResults.f1 + ";" + finalResults.precision + ";" + finalResults.fitness;
            
-            inputTest += ";" + grammarFileName + ";" + reportsToWrite;
+            csvLine += ";" + grammarFileName + ";" + reportsToWrite;
    
-            return inputTest;
+            return csvLine;
         }
 
         /// <summary>

@@ -49,27 +49,27 @@ namespace GCS.Generator
             // The date/random component gives each call its own description file under tmp.
             string filename = "./tmp/" + FileUtils.getDateRandFileComponent();
             saveDescriptionFile(filename);
-            TestData grammarToElliminate = new LocalMergedTestData();
+            TestData generatedSet = new LocalMergedTestData();
             // Runs the generator once for each word length from 1 to length, and appends every
             // result to one collection.
             for (int i = 1; i <= length; i++)
             {
                 TestData singleCall = loadGeneratedGrammar(filename, runGenRGenS(examples, i, filename));
-                grammarToElliminate.getTestData().AddRange(singleCall.getTestData());
+                generatedSet.getTestData().AddRange(singleCall.getTestData());
             }
             cleanUp(filename);
             // Collapses examples that are equal under TestExample equality, so each distinct word
             // is kept once.
-            elliminateMultiple(grammarToElliminate);
-            return grammarToElliminate; // we have only one grammar so there is no need to 'fit'
+            elliminateMultiple(generatedSet);
+            return generatedSet; // we have only one grammar so there is no need to 'fit'
         }
 
-        private void elliminateMultiple(TestData grammarToElliminate)
+        private void elliminateMultiple(TestData testSet)
         {
             var examples = new HashSet<TestExample>();
-            grammarToElliminate.getTestData().ForEach(example => examples.Add(example));
-            grammarToElliminate.getTestData().Clear();
-            grammarToElliminate.getTestData().AddRange(examples);
+            testSet.getTestData().ForEach(example => examples.Add(example));
+            testSet.getTestData().Clear();
+            testSet.getTestData().AddRange(examples);
         }
 
         /// <summary>

@@ -33,26 +33,26 @@ namespace GCS.Generator
         {
             // A HashSet, so duplicate strings are not counted twice toward the requested total.
             HashSet<TestExample> testExamples = new HashSet<TestExample>();
-            HashSet<TestExample> succeptibleExamples = new HashSet<TestExample>();
+            HashSet<TestExample> positiveExamples = new HashSet<TestExample>();
             List<List<TestExample>> positiveTestSets = testSets.Where(ts => ts.isPositive()).Select(ts => ts.getTestData()).ToList();
-            foreach (var pots in positiveTestSets)
+            foreach (var positiveSet in positiveTestSets)
             {
-                foreach (var pot in pots)
+                foreach (var positiveExample in positiveSet)
                 {
-                    succeptibleExamples.Add(pot);
+                    positiveExamples.Add(positiveExample);
                 }
             }
-            List<TestExample> pes = succeptibleExamples.ToList();
+            List<TestExample> positiveExampleList = positiveExamples.ToList();
             // With no positive examples, an empty negative set is returned instead of looping
             // forever.
-            if (pes.Count > 0)
+            if (positiveExampleList.Count > 0)
             {
                 // The loop only ends once enough distinct rejected strings exist. If too few
                 // strings at the requested distance lie outside the language, it does not
                 // terminate.
                 while (testExamples.Count < no)
                 {
-                    TestExample original = pes[Utils.randomInteger(pes.Count)];
+                    TestExample original = positiveExampleList[Utils.randomInteger(positiveExampleList.Count)];
                     // Length is drawn within ±distance of the original and clamped at 0, since
                     // strings outside that range cannot be at the target distance.
                     TestExample testExample = generateExample((original.Sequence.Length - distance)>=0? original.Sequence.Length - distance:0, original.Sequence.Length + distance);
