@@ -90,7 +90,7 @@ namespace GCS.Visualisation
 
         public ReportRule getGARule(Rule rule)
         {
-            return new ReportRule(rule); ;
+            return new ReportRule(rule);
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace GCS.Visualisation
         private bool right1Mutated;
         private bool right2Mutated;
         private bool right1crossovered;
-        private bool rigght2crossovered;
+        private bool right2crossovered;
         private bool inverted;
         private bool isParentOne;
         private bool isParentTwo;
@@ -145,10 +145,10 @@ namespace GCS.Visualisation
             set { right1crossovered = value; }
         }
 
-        public bool Rigght2crossovered
+        public bool Right2crossovered
         {
-            get { return rigght2crossovered; }
-            set { rigght2crossovered = value; }
+            get { return right2crossovered; }
+            set { right2crossovered = value; }
         }
 
         public bool IsChildOne

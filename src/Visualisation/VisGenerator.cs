@@ -662,7 +662,7 @@ namespace GCS.Visualisation
             string json = new JavaScriptSerializer().Serialize(gd.dataProvider);
             // Strips the outer [ and ] of the JSON array, so the template can place the items
             // inside its own array literal.
-            json = json.Substring(1, json.Length - 2); ;
+            json = json.Substring(1, json.Length - 2);
 
             // The axis runs from 1 to iteration count + 1. Chart height is 30 pixels per rule row.
             return format(parts[HtmlParts.GANTT], new string[] { "1", (obtainedResult.Iterations.Count + 1).ToString(), json, (30 * obtainedResult.getRulesFromAllIterations().Count).ToString() });
@@ -1114,7 +1114,7 @@ namespace GCS.Visualisation
         public string getTestSetSelector(GeneratorCFG cfg, GeneratorTestData testSet, int no, string date)
         {
             string type = "";
-            string type2 = "";
+            string badge = "";
             switch (testSet.MSetType)
             {
                 case GeneratorTestData.SetType.NEGATIVE:                    
@@ -1122,15 +1122,15 @@ namespace GCS.Visualisation
                     break;
                 case GeneratorTestData.SetType.POSITIVE_MINIMAL:                    
                     type = "<span class=\"label label-success\">Positive</span>";
-                    type2 = "<span class=\"badge\">Minimal</span>";
+                    badge = "<span class=\"badge\">Minimal</span>";
                     break;
                 case GeneratorTestData.SetType.POSITIVE_GENRGENS:                    
                     type = "<span class=\"label label-success\">Positive</span>";
-                    type2 = "<span class=\"badge\">GenRGenS</span>";
+                    badge = "<span class=\"badge\">GenRGenS</span>";
                     break;
                 case GeneratorTestData.SetType.NEGATIVE_LEVENSTEIN:                    
                     type = "<span class=\"label label-danger\">Negative</span>";
-                    type2 = "<span class=\"badge\">Levenstein</span>";
+                    badge = "<span class=\"badge\">Levenstein</span>";
                     break;
                 case GeneratorTestData.SetType.POSITIVE:                    
                     type = "<span class=\"label label-success\">Positive</span>";
@@ -1138,7 +1138,7 @@ namespace GCS.Visualisation
             }
             return format(parts[HtmlParts.GENERATOR_TESTSET_SELECTOR], new string[] {
                  no.ToString(), testSet.getTestData().Count.ToString(), no == 0 ? "class='active'" : "", testSetAsAbbadingo(cfg, testSet), date,
-                 type, type2
+                 type, badge
             });
         }
         
@@ -1315,7 +1315,7 @@ namespace GCS.Visualisation
                 crossover = "";
                 if (rr.Right1crossovered)
                     crossover = generator.format(generator.parts[HtmlParts.CROSSOVER], new string[] { "1" });
-                if (rr.Rigght2crossovered)
+                if (rr.Right2crossovered)
                     crossover = generator.format(generator.parts[HtmlParts.CROSSOVER], new string[] { "2" });
 
                 inverse = "";

@@ -135,8 +135,8 @@ namespace GCS.GCSBase.GeneticAlgorithm
                 Symbol cross = ruleToCrossover1.Right2;
                 ruleToCrossover1.Right2 = ruleToCrossover2.Right2;
                 ruleToCrossover2.Right2 = cross;
-                firstReportRule.Rigght2crossovered = true;
-                secondReportRule.Rigght2crossovered = true;
+                firstReportRule.Right2crossovered = true;
+                secondReportRule.Right2crossovered = true;
             }
         }
 
