@@ -237,13 +237,12 @@ namespace GCS.GCS
                 int rulesInCells = 0;
                 // count rules in all cells
                 List<CellRule>[,] table = result.RulesTable;
-                int row2 = table.GetUpperBound(0);
-                int col2 = table.GetUpperBound(1);
-                for (int j = table.GetLowerBound(0); j <= row2; j++)
-                    for (int k = table.GetLowerBound(1); k <= col2; k++)
+                int lastRow = table.GetUpperBound(0);
+                int lastColumn = table.GetUpperBound(1);
+                for (int j = table.GetLowerBound(0); j <= lastRow; j++)
+                    for (int k = table.GetLowerBound(1); k <= lastColumn; k++)
                     {
-                        List<CellRule> list = table[j, k];
-                        rulesInCells += list.Count;
+                        rulesInCells += table[j, k].Count;
                     }
                 Console.WriteLine("[Example] t: " + watch.ElapsedMilliseconds + " l: " + example.Sequence.Length + "crs: " + rulesInCells + " e: " + example.Sequence);
 
