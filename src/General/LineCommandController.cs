@@ -449,8 +449,8 @@ namespace GCS.General
                     //generate GenRGens positive testset
                     if (genRGens)
                     {
-                        GenRGensWrapper g = new GenRGensWrapper(generatedCfg);
-                        TestData genRGensTestsetData = g.generateTestSet(genRGenSExamples, genRGenSLength);
+                        GenRGensWrapper genRGensWrapper = new GenRGensWrapper(generatedCfg);
+                        TestData genRGensTestsetData = genRGensWrapper.generateTestSet(genRGenSExamples, genRGenSLength);
 
                         if (genRGensTestsetData != null)
                         {
