@@ -4,6 +4,7 @@ using System.Linq;
 using GCS.InputData;
 using System.Collections.Generic;
 using GCS.Visualisation;
+using GCS.General;
 
 namespace GCS.GCSBase
 {
@@ -342,7 +343,7 @@ namespace GCS.GCSBase
                     usedRules.Add(rule);
                 }
 
-            bool flag;
+            bool setsGrew;
 
             do
             {
@@ -368,9 +369,9 @@ namespace GCS.GCSBase
                         symbolsInUsedRules.Add(rule.Right2);
                     }
 
-                flag = ((symbolsInUsedRules.Count != symbolsLastCount) || (usedRules.Count != rulesLastCount));
+                setsGrew = ((symbolsInUsedRules.Count != symbolsLastCount) || (usedRules.Count != rulesLastCount));
 
-            } while (flag);
+            } while (setsGrew);
 
 
             //Remove all rules that are not selected as UsedRules
@@ -437,9 +438,9 @@ namespace GCS.GCSBase
                         symbolsInUsedRules.Add(rule.Right2);
                     }
 
-                flag = ((symbolsInUsedRules.Count != symbolsLastCount) || (usedRules.Count != rulesLastCount));
+                setsGrew = ((symbolsInUsedRules.Count != symbolsLastCount) || (usedRules.Count != rulesLastCount));
 
-            } while (flag);
+            } while (setsGrew);
 
             //Remove all rules that are not selected as UsedRules
             foreach (Rule rule in Rules)
@@ -534,7 +535,7 @@ namespace GCS.GCSBase
                 generateTerminalSymbolsFromDataSet(data);
 
             //Add start symbol
-            Symbol startSymbol = new Symbol('$', SymbolType.stStart);
+            Symbol startSymbol = new Symbol(Consts.START_SYMBOL, SymbolType.stStart);
             nonterminalSymbols.Add(startSymbol);
             symbols.Add(startSymbol);
 
